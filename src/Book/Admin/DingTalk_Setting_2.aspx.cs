@@ -1,0 +1,49 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using DNHelper.Helpers;
+using System.IO;
+using DNHelper.Notice.WeChat;
+using DNHelper.Wechat.Enterprise.BasicApi;
+using System.Data.SqlClient;
+using DNHelper.CacheHelpers;
+
+namespace Book.Admin
+{
+    public partial class DingTalk_Setting_2 : System.Web.UI.Page
+    {
+        
+        string xml = "~/app_data/dd_config.xml";
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+            }
+        }
+
+        protected void btn_upload_Click(object sender, EventArgs e)
+        {
+            //文件路径 
+            string url = "~/template/";
+            if (!Directory.Exists(Server.MapPath(url)))
+            {
+                Directory.CreateDirectory(Server.MapPath(url));
+            }
+            string fileUrl =System.DateTime.Now.ToString("yyyyMMddHHmmss")+".jpg";
+
+            //判断组件中的文本框中是否有文件路径的值 
+            if (f.HasFile)
+            {
+                //存储文件到服务器路径 
+                this.f.SaveAs(Server.MapPath(url) + fileUrl);
+
+            }
+            this.txt_logo_img.Text = url + fileUrl;
+            File.WriteAllText(Server.MapPath("~/template/dd_logo_img.txt"), this.txt_logo_img.Text, System.Text.Encoding.UTF8);
+        }
+        protected void btn_save_Click(object sender, EventArgs e)
+        {
+        }
+    }
+}

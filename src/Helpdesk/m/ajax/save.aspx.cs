@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace helpdesk.m.ajax
+{
+    public partial class save : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            string guid1;
+            string data;
+
+
+            string base64 = Request["base64"] ?? "";
+
+            if (base64.Contains(","))
+            {
+                data = base64.Split(',')[1];
+                guid1 = processImg(data);
+                Response.Write(guid1);
+            }
+            else Response.Write("");
+
+
+
+
+
+
+
+        }
+
+        public string processImg(string imgdata)
+        {
+            StringBuilder strb = new StringBuilder();
+            string strurl = DNHelper.AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
+            string dir = System.Web.HttpContext.Current.Server.MapPath(strurl);
+
+            if (!System.IO.Directory.Exists(dir))
+            {
+                System.IO.Directory.CreateDirectory(dir);
+            }
+
+            string tempstr = imgdata;
+            byte[] data = Convert.FromBase64String(tempstr);
+
+            string guid1 = Guid.NewGuid() + ".jpg";//图片名称
+            string imgurl = strurl + guid1;
+            using (System.IO.FileStream file = new System.IO.FileStream(Server.MapPath(imgurl), System.IO.FileMode.OpenOrCreate))
+            {
+                file.Write(data, 0, data.Length);
+                file.Flush();
+            }
+
+            return imgurl;
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data.SqlClient;
+using System.Text;
+using System.IO;
+
+
+namespace helpdesk.m.ajax
+{
+    public partial class save_fm : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+
+            string base64 = Request["base64"] ?? "";
+            string ext = Request["ext"] ?? "";
+            string t = Request["p"] ?? "";
+
+
+            if (ext==".svg")
+            {
+                string r= processSvg(base64);
+                if (t== "abs")
+                {
+                    Response.Write(HttpContext.Current.Server.MapPath(r));
+                } else
+                {
+                    Response.Write( r);
+                } 
+
+
+            } else
+            {
+                if (base64.Contains(","))
+                {
+                    base64 = base64.Split(',')[1];
+                    string re = processImg(base64);
+                    if (t == "abs")
+                    {
+                        Response.Write(HttpContext.Current.Server.MapPath(re));
+                    }
+                    else
+                    {
+                        Response.Write(re);
+                    }
+
+                }
+                else { Response.Write(""); }
+            }
+
+
+
+
+
+        }
+
+
+        public string  processImg(string imgdata)
+        {
+            StringBuilder sbRetVal = new StringBuilder();
+
+            string folderPath = AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
+            string path = HttpContext.Current.Server.MapPath(folderPath);
+
+            if (!Directory.Exists(path))
+            {
+                Directory.CreateDirectory(path);
+            }
+
+            string imgBase64Data = imgdata;
+            byte[] imgDataByteArray = Convert.FromBase64String(imgBase64Data);
+            string fileName = Guid.NewGuid().ToString().Substring(0, 6) + ".jpg";
+            string retPath = folderPath + fileName;
+
+            using (FileStream fs = new FileStream(base.Server.MapPath(retPath), FileMode.OpenOrCreate))
+            {
+                fs.Write(imgDataByteArray, 0, imgDataByteArray.Length);
+                fs.Flush();
+            }
+            return retPath;
+
+        }
+
+        public string processSvg(string imgdata){
+
+
+
+            StringBuilder sbRetVal = new StringBuilder();
+
+            string folderPath = AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
+            string path = HttpContext.Current.Server.MapPath(folderPath);
+
+            if (!Directory.Exists(path))
+            {
+                Directory.CreateDirectory(path);
+            }
+            string svgdata = imgdata;
+
+            string fileName = Guid.NewGuid().ToString().Substring(0, 6) + ".svg";
+            string retPath = folderPath + fileName;
+
+            File.WriteAllText(Server.MapPath(retPath), svgdata);
+
+            return retPath;
+
+
+        }
+    }
+}

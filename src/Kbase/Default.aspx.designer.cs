@@ -1,0 +1,7 @@
+namespace Kbase
+{
+    public partial class WebForm1
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Kbase.kadmin
+{
+    public partial class xx
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

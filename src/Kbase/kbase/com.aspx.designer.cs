@@ -1,0 +1,7 @@
+namespace Kbase.kbase
+{
+    public partial class com
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

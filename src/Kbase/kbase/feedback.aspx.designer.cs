@@ -1,0 +1,10 @@
+namespace Kbase.kbase
+{
+    public partial class feedback
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.WebControls.TextBox txt_title;
+        protected global::System.Web.UI.WebControls.TextBox txt_contents;
+        protected global::System.Web.UI.WebControls.Button txt_submits;
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.SessionState;
+using System.IO;
+using DNHelper;
+
+namespace ServiceDesk.Api
+{
+    public partial class Upload : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                string appPath = AppHelper.GetAppPath();
+                HttpPostedFile _file = Request.Files[0];
+                string _fileExt = System.IO.Path.GetExtension(_file.FileName).ToLower().Trim();
+                string _name = System.IO.Path.GetFileName(_file.FileName);
+                string  configxml = Helper.ReadConfigXml("~/app_data/allow_ext.xml");
+
+                string allow = Helper.ReadConfigValue(configxml,"allow_ext").ToString();
+                if (!allow.Contains(_fileExt))
+                {
+                    Response.Write("{}");
+                    return;
+
+                }
+                string  path =AppHelper.SaveFile(_file);
+                Response.ContentType = "application/json";
+
+                Response.Write("{\"ext\":\"" + _fileExt + "\",\"name\":\"" + _name + "\",\"path\":\"" + path + "\"} ");
+                
+            }
+            
+            
+                catch (Exception)
+            {
+            }
+
+        }
+
+    }
+}
