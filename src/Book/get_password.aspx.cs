@@ -9,11 +9,9 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.Configuration;
 using System.Web.UI.Adapters;
 
-using DNHelper.Helpers;
 
 using System.Data.SqlClient; 
 using System.Security.Cryptography; 
-using DNHelper.CacheHelpers;
 namespace Book
 {
     public partial class getpassword : System.Web.UI.Page

@@ -3,8 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Security;
-using DNHelper.Helpers;
-using DNHelper.CacheHelpers;
 
 namespace Book
 {

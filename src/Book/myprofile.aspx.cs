@@ -2,12 +2,10 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DNHelper.Helpers;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Web.Mail;
-using DNHelper.CacheHelpers;
 
 namespace Book
 {
@@ -51,6 +49,11 @@ namespace Book
                     catch { }
 
                     txt_intro.Text = dr["intro"].ToString();
+                    fax.Text = dr["fax"].ToString();
+                    mobile.Text = dr["mobile"].ToString();
+                    cb_issec.Checked =dr["issec"].ToString()=="1"?true:false;
+                    cb_ismgr.Checked =dr["ismgr"].ToString()=="1"?true:false;
+                    cb_isstaff.Checked =dr["isstaff"].ToString()=="1"?true:false;
             
                 }
             }
@@ -59,10 +62,18 @@ namespace Book
         {
 
             address.Text = address.Text.Replace("=", "").Replace("<", "").Replace("%", "");
+            string isstaff = "1";
+            string ismgr = "0";
+            string issec = "0";
+
+            isstaff = cb_isstaff.Checked ? "1" : "0";
+            ismgr = cb_ismgr.Checked ? "1" : "0";
+            issec = cb_issec.Checked ? "1" : "0";
+            DBHelper.Instance.ExeNonquery("update users_users set isstaff=@isstaff,ismgr=@ismgr,issec=@issec where uid=@uid", new SqlParameter[] { new SqlParameter("@isstaff", isstaff), new SqlParameter("@ismgr", ismgr), new SqlParameter("@issec", issec), new SqlParameter("@uid", uid) });
 
             if (Helper.IsUseAd)
             {
-               UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text, department.Text, txt_displayname.Text, tel.Text, "", office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, "",company.Text);          
+               UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text, department.Text, txt_displayname.Text, tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, mobile.Text,company.Text);          
               
                 
                 DBHelper.Instance.ExeNonquery("update users_users set address='" + address.Text.Replace("'", "''") + "' where uid=" + uid.ToString());
@@ -71,7 +82,7 @@ namespace Book
             }
             else
             {
-                 UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text, department.Text, txt_displayname.Text, tel.Text, "", office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, "",company.Text);          
+                 UsersHelper.UpdateUser(uid, username.Text, password.Text, email.Text, department.Text, txt_displayname.Text, tel.Text, fax.Text, office.Text, txt_title.Text, txt_staffcode.Text, image_small.Text, ddl_sex.SelectedItem.Value, txt_intro.Text, mobile.Text,company.Text);          
                 
                   DBHelper.Instance.ExeNonquery("update users_users set address='"+address.Text.Replace("'", "''")+"' where uid="+uid.ToString());
                 

@@ -10,6 +10,8 @@ namespace Book
         protected global::System.Web.UI.WebControls.Label lbl_id;
         protected global::System.Web.UI.WebControls.TextBox txt_displayname;
         protected global::System.Web.UI.WebControls.TextBox tel;
+        protected global::System.Web.UI.WebControls.TextBox fax;
+        protected global::System.Web.UI.WebControls.TextBox mobile;
         protected global::System.Web.UI.WebControls.TextBox company;
         protected global::System.Web.UI.WebControls.TextBox address;
         protected global::System.Web.UI.WebControls.TextBox email;

@@ -2,12 +2,8 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DNHelper.Helpers;
 using System.IO;
-using DNHelper.Notice.WeChat;
-using DNHelper.Wechat.Enterprise.BasicApi;
 using System.Data.SqlClient;
-using DNHelper.CacheHelpers;
 
 namespace Book.Admin
 {

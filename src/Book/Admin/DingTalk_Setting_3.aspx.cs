@@ -2,9 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DNHelper.Helpers;
 using Dd;
-using DNHelper.CacheHelpers;
 
 namespace Book.Admin
 {

@@ -1,4 +1,3 @@
-using DNHelper.Helpers;
 using System;
 using System.Linq;
 using System.Web.Security;

@@ -12,7 +12,6 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.IO;
 using System.Runtime.Serialization.Json;
-using DNHelper.Helpers;
 using Dd;
 
 namespace Book.dingtalk

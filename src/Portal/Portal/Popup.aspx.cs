@@ -3,9 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
-using DNHelper.Helpers;
 using System.Data.SqlClient;
-using DNHelper.CacheHelpers;
 
 namespace Portal.Portal
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DNHelper.Helpers;
-using DNHelper.CacheHelpers;
 namespace edoc.edoc
 {
     public partial class FolderSecrityAdd : System.Web.UI.Page

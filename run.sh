@@ -1,0 +1,38 @@
+#!/bin/bash
+# Builds and runs the site: ./run.sh start (serve until stopped) or ./run.sh test (start, run the tests, stop)
+set -e
+cd "$(dirname "$0")"
+ROOT=$PWD
+RUN=$ROOT/.run
+
+
+start() {
+    rm -rf "$RUN"; mkdir -p "$RUN/logs" "$RUN/temp"
+    dotnet build Kbase.csproj -nologo -v q
+    fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 /printlog=false > "$RUN/logs/fastcgi.log" 2>&1 &
+    echo $! > "$RUN/fastcgi.pid"
+    nginx -p "$RUN" -c "$ROOT/conf/nginx.conf" > "$RUN/logs/nginx.out" 2>&1 &
+    echo $! > "$RUN/nginx.pid"
+    for i in $(seq 1 60); do
+        curl -s -o /dev/null http://127.0.0.1:8080/deny.aspx && return 0
+        sleep 1
+    done
+    echo "site did not start" >&2; return 1
+}
+
+stop() {
+    for f in "$RUN"/*.pid; do [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null || true; done
+}
+
+case "$1" in
+    start)
+        trap stop EXIT INT TERM
+        start
+        echo "serving http://127.0.0.1:8080/"
+        wait ;;
+    test)
+        trap stop EXIT
+        start
+        dotnet test tests/Kbase.Tests.csproj -nologo ;;
+    *) echo "usage: $0 start|test" >&2; exit 2 ;;
+esac
