@@ -9,6 +9,11 @@ RUN=$ROOT/.run
 start() {
     rm -rf "$RUN"; mkdir -p "$RUN/logs" "$RUN/temp"
     dotnet build Kbase.csproj -nologo -v q
+    dotnet build stubs/sqlserver/SqlServerStandIn.csproj -nologo -v q -o "$RUN/sqlserver"
+    # SQL Server stand-in on 127.0.0.1:14330, on a new data file with the schema installed
+    dotnet "$RUN/sqlserver/SqlServerStandIn.dll" "$RUN/kbase.db" 14330 site/app_data/kbase.sql
+    dotnet "$RUN/sqlserver/SqlServerStandIn.dll" "$RUN/kbase.db" 14330 > "$RUN/logs/sqlserver.log" 2>&1 &
+    echo $! > "$RUN/sqlserver.pid"
     fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 /printlog=false > "$RUN/logs/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     nginx -p "$RUN" -c "$ROOT/conf/nginx.conf" > "$RUN/logs/nginx.out" 2>&1 &
