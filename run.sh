@@ -14,6 +14,10 @@ start() {
     dotnet "$RUN/sqlserver/SqlServerStandIn.dll" "$RUN/kbase.db" 14330 site/app_data/kbase.sql
     dotnet "$RUN/sqlserver/SqlServerStandIn.dll" "$RUN/kbase.db" 14330 > "$RUN/logs/sqlserver.log" 2>&1 &
     echo $! > "$RUN/sqlserver.pid"
+    # mail: Debian's aiosmtpd on 127.0.0.1:2525 keeps every message received in .run/mail (Maildir)
+    /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/mail" > "$RUN/logs/smtp.log" 2>&1 &
+    echo $! > "$RUN/smtp.pid"
+    mkdir -p site/temp
     fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 /printlog=false > "$RUN/logs/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     nginx -p "$RUN" -c "$ROOT/conf/nginx.conf" > "$RUN/logs/nginx.out" 2>&1 &

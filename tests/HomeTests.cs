@@ -15,7 +15,7 @@ public class HomeTests
     {
         var html = await new Web().Get("kbase/default.aspx");
         Assert.Contains(File.ReadAllText(Path.Combine(Paths.Site, "app_data/home.html")).Trim(), html);
-        Assert.Contains("login.aspx\">登录", html);
+        Assert.Contains("login.aspx?ReturnUrl=%2fdefault.aspx\">登录", html);
         Assert.DoesNotContain("logout.aspx", html);
     }
 

@@ -76,6 +76,17 @@ public class Web
         return Post(target, new FormUrlEncodedContent(f), follow);
     }
 
+    /// <summary>Signs in through login.aspx; returns the browser.</summary>
+    public static async Task<Web> SignIn(string user = "admin", string password = "admin")
+    {
+        var web = new Web();
+        await web.Get("login.aspx");
+        await web.Submit("Button1", new() { ["txt_username"] = user, ["txt_pwd"] = password }, follow: false);
+        return web;
+    }
+
+    public bool SignedIn => Cookies.GetCookies(new Uri(Root)).Any(c => c.Name == ".KBASEAUTH" && c.Value != "");
+
     /// <summary>The ASP.NET name of the control whose id ends as given.</summary>
     public string Name(string id)
     {

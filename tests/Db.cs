@@ -1,0 +1,45 @@
+using Microsoft.Data.Sqlite;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Kbase.Tests;
+
+/// <summary>The data file of the running SQL Server stand-in, read and prepared directly.</summary>
+static class Db
+{
+    static SqliteConnection Open()
+    {
+        var c = new SqliteConnection("Data Source=" + Path.Combine(Paths.Repo, ".run/kbase.db") + ";Default Timeout=30");
+        c.Open();
+        return c;
+    }
+
+    public static object Scalar(string sql, params (string, object)[] ps)
+    {
+        using var c = Open();
+        using var cmd = c.CreateCommand();
+        cmd.CommandText = sql;
+        foreach (var (n, v) in ps) cmd.Parameters.AddWithValue(n, v);
+        return cmd.ExecuteScalar();
+    }
+
+    public static int Exec(string sql, params (string, object)[] ps)
+    {
+        using var c = Open();
+        using var cmd = c.CreateCommand();
+        cmd.CommandText = sql;
+        foreach (var (n, v) in ps) cmd.Parameters.AddWithValue(n, v);
+        return cmd.ExecuteNonQuery();
+    }
+
+    /// <summary>A new user with password "pw" (MD5 as the site stores it) and the given roles; returns its uid.</summary>
+    public static long AddUser(string username, string email = "", params string[] roles)
+    {
+        Exec("delete from users_users where username=@u", ("@u", username));
+        Exec("insert into users_users(username,password,displayname,email,department) values(@u,'8FE4C11451281C094A6578E6DDBF5EED',@u,@e,'测试部')", ("@u", username), ("@e", email));
+        long uid = (long)Scalar("select uid from users_users where username=@u", ("@u", username));
+        Exec("delete from users_usersinroles where uid=@id", ("@id", uid));
+        foreach (var r in roles) Exec("insert into users_usersinroles(uid,rolename) values(@id,@r)", ("@id", uid), ("@r", r));
+        return uid;
+    }
+}

@@ -1,0 +1,40 @@
+using System.Net.Mail;
+using System.Text;
+
+namespace Kbase.Tests;
+
+/// <summary>Messages the SMTP server (aiosmtpd, Maildir) has received.</summary>
+static class Mail
+{
+    static string Dir => Path.Combine(Paths.Repo, ".run/mail/new");
+
+    /// <summary>Waits for a message to the address, newer than the given time; returns its decoded text.</summary>
+    public static async Task<string> WaitFor(string to, DateTime after)
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            if (Directory.Exists(Dir))
+                foreach (var f in new DirectoryInfo(Dir).GetFiles().Where(f => f.LastWriteTimeUtc >= after).OrderByDescending(f => f.LastWriteTimeUtc))
+                {
+                    var text = Decode(File.ReadAllText(f.FullName));
+                    if (text.Contains(to)) return text;
+                }
+            await Task.Delay(200);
+        }
+        return null;
+    }
+
+    /// <summary>Headers plus the body with base64 and quoted-printable parts decoded.</summary>
+    static string Decode(string raw)
+    {
+        var sb = new StringBuilder(raw);
+        foreach (var part in raw.Split("\n\n").Skip(1))
+        {
+            var b64 = part.Replace("\r", "").Replace("\n", "");
+            try { sb.Append('\n').Append(Encoding.UTF8.GetString(Convert.FromBase64String(b64))); } catch (FormatException) { }
+        }
+        foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(raw, @"=\?utf-8\?B\?([^?]*)\?=", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            sb.Append('\n').Append(Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[1].Value)));
+        return sb.ToString();
+    }
+}
