@@ -69,7 +69,8 @@ public class Web
     public Task<string> Submit(string button, Dictionary<string, string> changes = null, bool follow = true)
     {
         var f = Fields();
-        foreach (var kv in changes ?? new()) f[kv.Key] = kv.Value;
+        foreach (var kv in changes ?? new())
+            if (kv.Value == null) f.Remove(kv.Key); else f[kv.Key] = kv.Value;
         if (button != null) f[button] = "x";
         var action = Regex.Match(Html, @"<form\b[^>]*action=""([^""]*)""", RegexOptions.IgnoreCase).Groups[1].Value;
         var target = new Uri(new Uri(Url), WebUtility.HtmlDecode(action)).ToString();

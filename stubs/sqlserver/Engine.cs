@@ -329,7 +329,11 @@ public class Engine
         var decl = new string[rd.FieldCount];
         for (int k = 0; k < rd.FieldCount; k++)
         {
-            r.Names.Add(rd.GetName(k));
+            // the name as the select list writes it
+            string name = rd.GetName(k);
+            int from = sql.IndexOf(" from ", StringComparison.OrdinalIgnoreCase);
+            var m = Regex.Match(from < 0 ? sql : sql[..from], @"(?<![\w@])" + Regex.Escape(name) + @"(?!\w)", RegexOptions.IgnoreCase);
+            r.Names.Add(m.Success ? m.Value : name);
             try { decl[k] = rd.GetDataTypeName(k).ToLowerInvariant(); } catch { decl[k] = null; }
         }
         while (rd.Read())

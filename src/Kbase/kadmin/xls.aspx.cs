@@ -75,6 +75,7 @@ namespace Kbase.kadmin
 
             if (Request["t"] == "update")
             {
+                _tags = TagHelper.Format(Server.UrlDecode(Request["tags"]));
                 SqlParameter[] parms = {
         new SqlParameter("@title",Server.UrlDecode( Request["title"])),
       new SqlParameter("@contents",Server.UrlDecode( Request["cnt"])),
