@@ -33,8 +33,13 @@ static class Mail
             var b64 = part.Replace("\r", "").Replace("\n", "");
             try { sb.Append('\n').Append(Encoding.UTF8.GetString(Convert.FromBase64String(b64))); } catch (FormatException) { }
         }
-        foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(raw, @"=\?utf-8\?B\?([^?]*)\?=", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-            sb.Append('\n').Append(Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[1].Value)));
+        foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(raw, @"=\?utf-8\?([BQ])\?([^?]*)\?=", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+        {
+            var text = m.Groups[2].Value;
+            var bytes = m.Groups[1].Value.ToUpper() == "B" ? Convert.FromBase64String(text)
+                : System.Text.RegularExpressions.Regex.Matches(text.Replace('_', ' '), "=([0-9A-F]{2})|[^=]").Select(x => x.Groups[1].Success ? Convert.ToByte(x.Groups[1].Value, 16) : (byte)x.Value[0]).ToArray();
+            sb.Append('\n').Append(Encoding.UTF8.GetString(bytes));
+        }
         return sb.ToString();
     }
 }

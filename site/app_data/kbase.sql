@@ -133,7 +133,7 @@ create table kb_news (
     click int default 0,
     ispass int default 1,
     isdeleted int default 0,
-    createdate datetime default getdate()
+    adddate datetime default getdate()
 )
 GO
 create table kb_draft (
@@ -168,5 +168,5 @@ insert into users_dept(catname, orderid) values (N'信息部', 1)
 insert into kb_cat1(name) values (N'知识库')
 insert into kb_cat(catname, pid, path, orderid, catid, intro) values (N'产品手册', 0, '.1.', 1, 1, N'产品使用说明')
 insert into kb_cat(catname, pid, path, orderid, catid) values (N'入门', 1, '.1.2.', 1, 1)
-insert into kb_news(title, contents, catid, types, orderid) values (N'快速开始', N'# 快速开始' + char(10) + N'登录后在左侧选择目录。', 2, 'md', 1)
+insert into kb_news(title, contents, catid, types, orderid) values (N'快速开始', N'# 快速开始' + char(10) + N'登录后在左侧选择目录。', 2, 'markdown', 1)
 GO

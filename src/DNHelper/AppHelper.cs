@@ -59,7 +59,7 @@ namespace DNHelper
                 string url = NewFileUrl(ext == "" ? ".jpg" : ext);
                 using (Bitmap bmp = new Bitmap(img, System.Math.Max(1, (int)(img.Width * scale)), System.Math.Max(1, (int)(img.Height * scale))))
                 {
-                    bmp.Save(HttpContext.Current.Server.MapPath(url), url.EndsWith(".png") ? ImageFormat.Png : url.EndsWith(".gif") ? ImageFormat.Gif : ImageFormat.Jpeg);
+                    bmp.Save(HttpContext.Current.Server.MapPath(url), url.EndsWith(".png") ? ImageFormat.Png : url.EndsWith(".gif") ? ImageFormat.Gif : url.EndsWith(".bmp") ? ImageFormat.Bmp : ImageFormat.Jpeg);
                 }
                 return url;
             }

@@ -381,8 +381,36 @@ public class Engine
         return sql;
     }
 
+    /// <summary>ORDER BY name means the select list's column of that name, as T-SQL reads it (t.name in the list).</summary>
+    static List<Tok> OrderByOutputNames(List<Tok> t)
+    {
+        if (t.Count == 0 || t[0].U != "SELECT") return t;
+        var qualified = new Dictionary<string, (Tok, Tok)>(StringComparer.OrdinalIgnoreCase);
+        int depth = 0, order = -1;
+        for (int i = 1; i < t.Count; i++)
+        {
+            if (t[i].Text == "(") depth++;
+            if (t[i].Text == ")") depth--;
+            if (depth != 0) continue;
+            if (order < 0 && i + 2 < t.Count && t[i + 1].Text == "." && t[i + 2].Kind is 'w' or 'q' && (t[i - 1].Text == "," || t[i - 1].U is "SELECT" or "DISTINCT")
+                && (i + 3 >= t.Count || t[i + 3].Text == "," || t[i + 3].U == "FROM"))
+                qualified.TryAdd(t[i + 2].Text, (t[i], t[i + 2]));
+            if (t[i].U == "ORDER" && i + 1 < t.Count && t[i + 1].U == "BY") order = i + 2;
+        }
+        if (order < 0 || qualified.Count == 0) return t;
+        var o = t.Take(order).ToList();
+        for (int i = order; i < t.Count; i++)
+        {
+            if (t[i].Kind is 'w' or 'q' && qualified.TryGetValue(t[i].Text, out var q) && t[i - 1].Text != "." && (i + 1 >= t.Count || t[i + 1].Text is not ("." or "(")))
+                o.AddRange(new[] { q.Item1, new Tok('p', "."), q.Item2 });
+            else o.Add(t[i]);
+        }
+        return o;
+    }
+
     static string TranslateTokens(List<Tok> t, Dictionary<string, object> vars, out Dictionary<string, object> ps)
     {
+        t = OrderByOutputNames(t);
         ps = new Dictionary<string, object>();
         var o = new List<string>();
         var limits = new List<(int depth, string n)>();

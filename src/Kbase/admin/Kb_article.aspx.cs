@@ -36,7 +36,7 @@ namespace Kbase.admin
         {
 
 
-            string strsql = " SELECT kb_news.id, catname, types, [title], [catid], kb_news.orderid,click FROM [kb_news]\r\nleft join kb_cat on  kb_news.catid=kb_cat.id  where isdeleted=0  ";
+            string strsql = " SELECT kb_news.id, catname, types, [title], kb_news.[catid], kb_news.orderid,click FROM [kb_news]\r\nleft join kb_cat on  kb_news.catid=kb_cat.id  where isdeleted=0  ";
 
 
             if (ddl_cat.SelectedItem.Value != "0")

@@ -37,6 +37,8 @@ namespace Kbase.admin
 
         protected void BindDropdownList()
         {
+            System.Data.DataTable ds = PageTreeHelper.GetPageTreeDataTable();
+            PageTreeHelper.CreateLevelDropDown(ddl_parent_cat, ds);
         }
 
         protected void btn_add_Click(object sender, EventArgs e)

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Kbase.kadmin.base64_save" ValidateRequest="false" %>
