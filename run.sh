@@ -17,8 +17,14 @@ start() {
     # mail: Debian's aiosmtpd on 127.0.0.1:2525 keeps every message received in .run/mail (Maildir)
     /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/mail" > "$RUN/logs/smtp.log" 2>&1 &
     echo $! > "$RUN/smtp.pid"
+    # Exchange Web Services stand-in on 127.0.0.1:8091 for the account in app_data/email.xml; messages kept in .run/ews
+    dotnet build stubs/ews/EwsStandIn.csproj -nologo -v q -o "$RUN/ews-bin"
+    dotnet "$RUN/ews-bin/EwsStandIn.dll" 8091 "$RUN/ews" ewsuser ewspass CORP > "$RUN/logs/ews.log" 2>&1 &
+    echo $! > "$RUN/ews.pid"
     mkdir -p site/temp
-    fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 /printlog=false > "$RUN/logs/fastcgi.log" 2>&1 &
+    # no file watching: a saved web.config would restart the site and lose the request that meets the restart;
+    # the settings pages read web.config afresh on every request instead
+    MONO_MANAGED_WATCHER=disabled fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 /printlog=false > "$RUN/logs/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     nginx -p "$RUN" -c "$ROOT/conf/nginx.conf" > "$RUN/logs/nginx.out" 2>&1 &
     echo $! > "$RUN/nginx.pid"

@@ -32,6 +32,24 @@ static class Db
         return cmd.ExecuteNonQuery();
     }
 
+    /// <summary>Puts back every table's rows from a copy of the data file.</summary>
+    public static void RestoreFrom(string file)
+    {
+        using var c = Open();
+        using var cmd = c.CreateCommand();
+        cmd.CommandText = "attach database @p as b";
+        cmd.Parameters.AddWithValue("@p", file);
+        cmd.ExecuteNonQuery();
+        cmd.CommandText = "select name from b.sqlite_master where type='table' and name not like 'sqlite_%'";
+        var tables = new List<string>();
+        using (var r = cmd.ExecuteReader()) while (r.Read()) tables.Add(r.GetString(0));
+        foreach (var t in tables)
+        {
+            cmd.CommandText = $"delete from main.\"{t}\"; insert into main.\"{t}\" select * from b.\"{t}\"";
+            cmd.ExecuteNonQuery();
+        }
+    }
+
     /// <summary>A new user with password "pw" (MD5 as the site stores it) and the given roles; returns its uid.</summary>
     public static long AddUser(string username, string email = "", params string[] roles)
     {

@@ -1,4 +1,5 @@
--- Schema of the kbase database, batches split by GO; the seed holds the first administrator (admin / admin).
+-- Schema of the kbase database, batches split by GO, each part installed only where it is missing; the seed holds the first administrator (admin / admin).
+if not exists (select * from sysobjects where name = 'users_users')
 create table users_users (
     uid int identity(1,1) primary key,
     username nvarchar(100) not null,
@@ -30,24 +31,28 @@ create table users_users (
     adddate datetime default getdate()
 )
 GO
+if not exists (select * from sysobjects where name = 'users_roles')
 create table users_roles (
     id int identity(1,1) primary key,
     rolename nvarchar(100) not null,
     roletype nvarchar(50) default ''
 )
 GO
+if not exists (select * from sysobjects where name = 'users_usersinroles')
 create table users_usersinroles (
     id int identity(1,1) primary key,
     uid int not null,
     rolename nvarchar(100) not null
 )
 GO
+if not exists (select * from sysobjects where name = 'users_dept')
 create table users_dept (
     id int identity(1,1) primary key,
     catname nvarchar(200) default '',
     orderid int default 0
 )
 GO
+if not exists (select * from sysobjects where name = 'users_getpwd')
 create table users_getpwd (
     id int identity(1,1) primary key,
     uid int not null,
@@ -55,6 +60,7 @@ create table users_getpwd (
     createdate datetime default getdate()
 )
 GO
+if not exists (select * from sysobjects where name = 'dd_dept')
 create table dd_dept (
     id int identity(1,1) primary key,
     deptid bigint,
@@ -63,6 +69,7 @@ create table dd_dept (
     orderid bigint default 0
 )
 GO
+if not exists (select * from sysobjects where name = 'dd_users')
 create table dd_users (
     id int identity(1,1) primary key,
     username nvarchar(100) default '',
@@ -76,6 +83,7 @@ create table dd_users (
     deptid bigint default 0
 )
 GO
+if not exists (select * from sysobjects where name = 'qywx_dept')
 create table qywx_dept (
     id int identity(1,1) primary key,
     deptid bigint,
@@ -84,6 +92,7 @@ create table qywx_dept (
     orderid bigint default 0
 )
 GO
+if not exists (select * from sysobjects where name = 'qywx_users')
 create table qywx_users (
     id int identity(1,1) primary key,
     username nvarchar(100) default '',
@@ -95,11 +104,13 @@ create table qywx_users (
     tel nvarchar(50) default ''
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_cat1')
 create table kb_cat1 (
     id int identity(1,1) primary key,
     name nvarchar(100) default ''
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_cat')
 create table kb_cat (
     id int identity(1,1) primary key,
     catname nvarchar(200) default '',
@@ -123,6 +134,7 @@ create table kb_cat (
     lastupdatedate datetime default getdate()
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_news')
 create table kb_news (
     id int identity(1,1) primary key,
     title nvarchar(300) default '',
@@ -136,6 +148,7 @@ create table kb_news (
     adddate datetime default getdate()
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_draft')
 create table kb_draft (
     id int identity(1,1) primary key,
     kid int not null,
@@ -144,6 +157,7 @@ create table kb_draft (
     createdate datetime default getdate()
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_security')
 create table kb_security (
     id int identity(1,1) primary key,
     treeid int not null,
@@ -152,6 +166,7 @@ create table kb_security (
     attribute int default 0
 )
 GO
+if not exists (select * from sysobjects where name = 'kb_tags')
 create table kb_tags (
     id int identity(1,1) primary key,
     tag nvarchar(100) default '',
@@ -159,8 +174,11 @@ create table kb_tags (
     types nvarchar(50) default ''
 )
 GO
-create view v_folder as select id, catname as foldername, pid as parentid from kb_cat
+if not exists (select * from sysobjects where name = 'v_folder')
+exec('create view v_folder as select id, catname as foldername, pid as parentid from kb_cat')
 GO
+if not exists (select * from users_users)
+begin
 insert into users_users(username, password, displayname, email, department) values (N'admin', '21232F297A57A5A743894A0E4A801FC3', N'管理员', 'admin@example.com', N'信息部')
 insert into users_roles(rolename, roletype) values (N'administrators', '')
 insert into users_usersinroles(uid, rolename) values (1, N'administrators')
@@ -169,4 +187,5 @@ insert into kb_cat1(name) values (N'知识库')
 insert into kb_cat(catname, pid, path, orderid, catid, intro) values (N'产品手册', 0, '.1.', 1, 1, N'产品使用说明')
 insert into kb_cat(catname, pid, path, orderid, catid) values (N'入门', 1, '.1.2.', 1, 1)
 insert into kb_news(title, contents, catid, types, orderid) values (N'快速开始', N'# 快速开始' + char(10) + N'登录后在左侧选择目录。', 2, 'markdown', 1)
+end
 GO

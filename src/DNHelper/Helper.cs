@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Net;
@@ -19,7 +18,7 @@ namespace DNHelper
     {
         public static string GetCon()
         {
-            return ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
+            return System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
         }
 
         public static void Result(Page page, string msg)
@@ -37,24 +36,38 @@ namespace DNHelper
             page.ClientScript.RegisterStartupScript(page.GetType(), "result", "<script>alert('" + HttpUtility.JavaScriptStringEncode(msg) + "');location.href=location.href;</script>");
         }
 
+        private static System.Xml.XmlDocument LoadWebconfig(out string path)
+        {
+            path = HttpContext.Current.Server.MapPath("~/web.config");
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.PreserveWhitespace = true;
+            doc.Load(path);
+            return doc;
+        }
+
+        /// <summary>
+        /// 读 web.config 的 appSettings；每次读文件，刚保存的值立即生效
+        /// </summary>
         public static string GetWebconfig(string key)
         {
-            return WebConfigurationManager.AppSettings[key] ?? "";
+            string path;
+            System.Xml.XmlElement e = (System.Xml.XmlElement)LoadWebconfig(out path).SelectSingleNode("/configuration/appSettings/add[@key='" + key.Replace("'", "") + "']");
+            return e == null ? "" : e.GetAttribute("value");
         }
 
         public static void UpdateWebconfig(string key, string value)
         {
-            Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
-            if (config.AppSettings.Settings[key] == null)
+            string path;
+            System.Xml.XmlDocument doc = LoadWebconfig(out path);
+            System.Xml.XmlElement e = (System.Xml.XmlElement)doc.SelectSingleNode("/configuration/appSettings/add[@key='" + key.Replace("'", "") + "']");
+            if (e == null)
             {
-                config.AppSettings.Settings.Add(key, value);
+                e = doc.CreateElement("add");
+                e.SetAttribute("key", key);
+                doc.SelectSingleNode("/configuration/appSettings").AppendChild(e);
             }
-            else
-            {
-                config.AppSettings.Settings[key].Value = value;
-            }
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
+            e.SetAttribute("value", value);
+            doc.Save(path);
         }
 
         public static bool IsUseAd

@@ -251,6 +251,15 @@ public class Engine
                 return;
             }
             case "EXEC": case "EXECUTE":
+                if (t.Count > 2 && t[1].Text == "(")
+                {
+                    // dynamic SQL runs as a batch of its own
+                    var inner = Tokenize(Convert.ToString(Eval(t.Skip(1).ToList(), vars)));
+                    var block = new Block();
+                    for (int i = 0; i < inner.Count;) { var n = Parse(inner, ref i); if (n != null) block.Items.Add(n); }
+                    Execute(block, new Dictionary<string, object>(), replies);
+                    return;
+                }
                 throw new InvalidOperationException("Could not find stored procedure '" + (t.Count > 1 ? t[1].Text : "") + "'.");
             case "CREATE":
                 if (t.Count > 1 && t[1].U == "TABLE") { Exec(CreateTable(t)); replies.Add(new Reply()); return; }
