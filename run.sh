@@ -21,6 +21,9 @@ start() {
     dotnet build stubs/ews/EwsStandIn.csproj -nologo -v q -o "$RUN/ews-bin"
     dotnet "$RUN/ews-bin/EwsStandIn.dll" 8091 "$RUN/ews" ewsuser ewspass CORP > "$RUN/logs/ews.log" 2>&1 &
     echo $! > "$RUN/ews.pid"
+    # WeCom API stand-in on 127.0.0.1:8092 (app_data/qywx_config.xml's ApiUrl); app messages recorded in .run/wecom-messages.jsonl
+    /usr/bin/python3 stubs/wecom/server.py 8092 stubs/wecom/data.json "$RUN/wecom-messages.jsonl" > "$RUN/logs/wecom.log" 2>&1 &
+    echo $! > "$RUN/wecom.pid"
     mkdir -p site/temp
     # no file watching: a saved web.config would restart the site and lose the request that meets the restart;
     # the settings pages read web.config afresh on every request instead

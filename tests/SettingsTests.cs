@@ -4,19 +4,9 @@ using Microsoft.Data.Sqlite;
 
 namespace Kbase.Tests;
 
-public class SettingsTests : IDisposable
+public class SettingsTests : SiteFiles
 {
-    // the pages rewrite these files; each test puts them back as they were
-    static readonly string[] Files = { "web.config", "app_data/email.xml", "app_data/home.html" };
-    readonly Dictionary<string, byte[]> saved = Files.ToDictionary(f => f, f => File.ReadAllBytes(Path.Combine(Paths.Site, f)));
-
-    public void Dispose()
-    {
-        foreach (var (f, bytes) in saved)
-            if (!File.ReadAllBytes(Path.Combine(Paths.Site, f)).SequenceEqual(bytes)) File.WriteAllBytes(Path.Combine(Paths.Site, f), bytes);
-    }
-
-    static string WebConfig(string key) =>
+    public static string WebConfig(string key) =>
         XDocument.Load(Path.Combine(Paths.Site, "web.config")).Descendants("add").First(e => (string)e.Attribute("key") == key).Attribute("value").Value;
 
     static string EmailXml(string key) =>

@@ -91,7 +91,7 @@ public class Web
     /// <summary>The ASP.NET name of the control whose id ends as given.</summary>
     public string Name(string id)
     {
-        var m = Regex.Match(Html, "name=\"([^\"]*" + Regex.Escape(id) + ")\"");
+        var m = Regex.Match(Html, "(?:name=\"|__doPostBack\\(&#39;)([^\"&]*" + Regex.Escape(id) + ")(?:\"|&#39;)");
         return m.Success ? m.Groups[1].Value : id;
     }
 }

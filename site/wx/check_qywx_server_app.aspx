@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="helpdesk.wx.check_qywx_server_app" %>
