@@ -24,6 +24,9 @@ start() {
     # WeCom API stand-in on 127.0.0.1:8092 (app_data/qywx_config.xml's ApiUrl); app messages recorded in .run/wecom-messages.jsonl
     /usr/bin/python3 stubs/wecom/server.py 8092 stubs/wecom/data.json "$RUN/wecom-messages.jsonl" > "$RUN/logs/wecom.log" 2>&1 &
     echo $! > "$RUN/wecom.pid"
+    # DingTalk API stand-in on 127.0.0.1:8093 (app_data/dd_config.xml's ApiUrl); work notices recorded in .run/dingtalk-notices.jsonl
+    /usr/bin/python3 stubs/dingtalk/server.py 8093 stubs/dingtalk/data.json "$RUN/dingtalk-notices.jsonl" > "$RUN/logs/dingtalk.log" 2>&1 &
+    echo $! > "$RUN/dingtalk.pid"
     mkdir -p site/temp
     # no file watching: a saved web.config would restart the site and lose the request that meets the restart;
     # the settings pages read web.config afresh on every request instead

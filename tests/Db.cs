@@ -9,7 +9,7 @@ static class Db
 {
     static SqliteConnection Open()
     {
-        var c = new SqliteConnection("Data Source=" + Path.Combine(Paths.Repo, ".run/kbase.db") + ";Default Timeout=30");
+        var c = new SqliteConnection("Data Source=" + Path.Combine(Paths.Repo, ".run/kbase.db") + ";Default Timeout=30;Pooling=False");
         c.Open();
         return c;
     }

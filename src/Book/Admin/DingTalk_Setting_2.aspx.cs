@@ -15,6 +15,13 @@ namespace Book.Admin
         {
             if (!Page.IsPostBack)
             {
+                System.Data.DataTable dt = Helper.ReadConfigXml(xml);
+                this.txt_Login_Book_Login_URL.Text = Helper.ReadConfigValue(dt, "Login_DingTalk_URL").ToString();
+                this.lbl_return_url.Text = Helper.GetFullUrl("dd/autologin.aspx");
+                if (File.Exists(Server.MapPath("~/template/dd_logo_img.txt")))
+                {
+                    this.txt_logo_img.Text = File.ReadAllText(Server.MapPath("~/template/dd_logo_img.txt"), System.Text.Encoding.UTF8);
+                }
             }
         }
 
@@ -40,6 +47,10 @@ namespace Book.Admin
         }
         protected void btn_save_Click(object sender, EventArgs e)
         {
+            System.Data.DataTable dt = Helper.ReadConfigXml(xml);
+            Helper.UpdateConfigValue(xml, dt, "Login_DingTalk_URL", this.txt_Login_Book_Login_URL.Text.Trim());
+            Dd.DdParam.DeleteToken();
+            Helper.Result((Page)this, "操作成功");
         }
     }
 }

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="helpdesk.dd.GetCode_dd" %>
