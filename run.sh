@@ -27,6 +27,11 @@ start() {
     # DingTalk API stand-in on 127.0.0.1:8093 (app_data/dd_config.xml's ApiUrl); work notices recorded in .run/dingtalk-notices.jsonl
     /usr/bin/python3 stubs/dingtalk/server.py 8093 stubs/dingtalk/data.json "$RUN/dingtalk-notices.jsonl" > "$RUN/logs/dingtalk.log" 2>&1 &
     echo $! > "$RUN/dingtalk.pid"
+    # directory: Debian's slapd on 127.0.0.1:3389 for the domain corp.local, loaded with stubs/ldap/staff.ldif
+    mkdir -p "$RUN/ldap"
+    sed "s|@RUN@|$RUN|g; s|@STUBS@|$ROOT/stubs/ldap|g" stubs/ldap/slapd.conf > "$RUN/slapd.conf"
+    slapadd -q -f "$RUN/slapd.conf" -l stubs/ldap/staff.ldif
+    slapd -f "$RUN/slapd.conf" -h ldap://127.0.0.1:3389/
     mkdir -p site/temp
     # no file watching: a saved web.config would restart the site and lose the request that meets the restart;
     # the settings pages read web.config afresh on every request instead

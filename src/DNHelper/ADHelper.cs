@@ -35,6 +35,18 @@ namespace DNHelper
             return new DirectoryEntry("LDAP://" + Helper.GetWebconfig("ad_server") + "/" + BaseDn(domain), user, password, AuthenticationTypes.None);
         }
 
+        /// <summary>
+        /// Mono 的目录客户端在关闭连接时，其读线程会抛出未处理的异常并结束整个进程；
+        /// 因此不关闭也不终结这些对象，连接由目录服务器在空闲超时后关闭
+        /// </summary>
+        private static void Release(params System.ComponentModel.Component[] items)
+        {
+            foreach (System.ComponentModel.Component item in items)
+            {
+                GC.SuppressFinalize(item);
+            }
+        }
+
         private static string Prop(SearchResult sr, string name)
         {
             return sr.Properties.Contains(name) && sr.Properties[name].Count > 0 ? sr.Properties[name][0].ToString() : "";
@@ -52,8 +64,9 @@ namespace DNHelper
         {
             List<ADUserInfo> list = new List<ADUserInfo>();
             string netbios = domain.Split('.')[0].ToUpper();
-            using (DirectoryEntry entry = GetEntry(domain, Helper.GetWebconfig("ad_user"), Helper.GetWebconfig("ad_password")))
-            using (DirectorySearcher searcher = new DirectorySearcher(entry, "(&(objectClass=user)(sAMAccountName=*)" + filter + ")"))
+            DirectoryEntry entry = GetEntry(domain, Helper.GetWebconfig("ad_user"), Helper.GetWebconfig("ad_password"));
+            DirectorySearcher searcher = new DirectorySearcher(entry, "(&(objectClass=user)(sAMAccountName=*)" + filter + ")");
+            Release(entry, searcher);
             {
                 searcher.SearchScope = SearchScope.Subtree;
                 foreach (SearchResult sr in searcher.FindAll())
@@ -100,11 +113,11 @@ namespace DNHelper
             string dn = list[0].ADPath.Substring(list[0].ADPath.LastIndexOf('/') + 1);
             try
             {
-                using (DirectoryEntry entry = GetEntry(Helper.GetWebconfig("ad_domain"), dn, password))
-                {
-                    object o = entry.NativeObject;
-                    return true;
-                }
+                DirectoryEntry entry = GetEntry(Helper.GetWebconfig("ad_domain"), dn, password);
+                Release(entry);
+                // 读取条目时以该账号绑定，密码错误则抛出异常
+                string name = entry.Name;
+                return true;
             }
             catch (Exception)
             {

@@ -1,0 +1,60 @@
+namespace Kbase.Tests;
+
+public class DirectoryTests : SiteFiles
+{
+    static void UseDirectory() =>
+        File.WriteAllText(Path.Combine(Paths.Site, "web.config"), File.ReadAllText(Path.Combine(Paths.Site, "web.config")).Replace("key=\"isusead\" value=\"0\"", "key=\"isusead\" value=\"1\""));
+
+    [Fact]
+    public async Task DirectoryPasswordSignsInAndCreatesTheUserAndProfileGivesTheNotice()
+    {
+        UseDirectory();
+        Db.Exec("delete from users_users where username='lina'");
+        var web = await Web.SignIn("lina", "Passw0rd");
+        Assert.True(web.SignedIn);
+        Assert.Equal(1L, Db.Scalar("select count(*) from users_users where username='lina'"));
+
+        await web.Get("myprofile.aspx");
+        await web.Submit("submit", new() { ["address"] = "B-2" });
+        Assert.Contains("在集成域AD模式下", web.Html);
+
+        var bad = await Web.SignIn("lina", "wrong");
+        Assert.False(bad.SignedIn);
+        Assert.Contains("登录失败", bad.Html);
+        Assert.False((await Web.SignIn("nobody", "Passw0rd")).SignedIn);
+    }
+
+    [Fact]
+    public async Task DirectoryUsersAreImportedAndUpdated()
+    {
+        Db.Exec("delete from users_users where username like 'CORP\\%'");
+        Db.Exec("insert into users_users(username,department) values('CORP\\lina','旧部门')");
+        await new Web().Get("admin/UserTb_Ad.aspx?from=exe");
+        Assert.Equal("王磊|研发部|Beijing|A-301", Db.Scalar("select displayname || '|' || department || '|' || city || '|' || office from users_users where username='CORP\\wanglei'"));
+        Assert.Equal("研发部", Db.Scalar("select department from users_users where username='CORP\\lina'"));
+
+        Db.Exec("delete from users_users where username like 'CORP\\%'");
+        var web = await Web.SignIn();
+        await web.Get("admin/UserImportsFromAD.aspx");
+        await web.Submit("btn_import");
+        Assert.Equal(3L, Db.Scalar("select count(*) from users_users where username like 'CORP\\%'"));
+    }
+
+    [Fact]
+    public async Task ImportWithDelRemovesUsersNotInTheDirectoryAndRebuildsDepartments()
+    {
+        var copy = Path.Combine(Path.GetTempPath(), "kbase-before-ad.db");
+        File.Delete(copy);
+        Db.Exec("vacuum into @p", ("@p", copy));
+        try
+        {
+            await new Web().Get("admin/UserTb_ad.aspx?from=exe&del=1");
+            Assert.Equal("CORP\\chengang,CORP\\lina,CORP\\wanglei", Db.Scalar("select group_concat(username) from (select username from users_users order by username)"));
+            Assert.Equal("研发部,销售部", Db.Scalar("select group_concat(catname) from (select catname from users_dept order by catname)"));
+        }
+        finally
+        {
+            Db.RestoreFrom(copy);
+        }
+    }
+}
