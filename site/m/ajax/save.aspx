@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="helpdesk.m.ajax.save" ValidateRequest="false" %>
