@@ -69,7 +69,7 @@ public class Engine
                 while (i < toks.Count) { var n = Parse(toks, ref i); if (n != null) block.Items.Add(n); }
                 Execute(block, vars, replies);
             }
-            catch (Exception e) when (e is SqliteException or FormatException or InvalidOperationException or ArgumentException)
+            catch (Exception e)
             {
                 replies.Add(new Reply { Error = e is SqliteException se ? se.Message.Replace("SQLite Error " + se.SqliteErrorCode + ": ", "") : e.Message });
             }

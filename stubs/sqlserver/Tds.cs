@@ -187,7 +187,6 @@ class Session
     static void WriteReplies(W w, IEnumerable<Reply> replies, byte done)
     {
         var list = replies.ToList();
-        bool failed = false;
         for (int i = 0; i < list.Count; i++)
         {
             var rep = list[i];
@@ -196,7 +195,6 @@ class Session
             {
                 w.Error(rep.Error);
                 w.Done(done, (ushort)(2 | more), 0, 0);
-                failed = true;
                 continue;
             }
             if (rep.Set != null)
@@ -207,7 +205,7 @@ class Session
             else
                 w.Done(done, (ushort)((rep.Count >= 0 ? 0x10 : 0) | more), rep.Cmd, Math.Max(0, rep.Count));
         }
-        if (list.Count == 0 || failed && done == 0xFD) w.Done(0xFD, 0, 0, 0);
+        if (list.Count == 0) w.Done(done, 0, 0, 0);
     }
 }
 
