@@ -243,9 +243,7 @@ public class Engine
             {
                 var path = t.First(x => x.Kind == 's').Text;
                 if (File.Exists(path)) File.Delete(path);
-                using var c = db.CreateCommand();
-                c.CommandText = "vacuum into @path";
-                c.Parameters.AddWithValue("@path", path);
+                using var c = Command("vacuum into @path", new() { ["@path"] = path });
                 c.ExecuteNonQuery();
                 replies.Add(new Reply());
                 return;
@@ -270,9 +268,7 @@ public class Engine
                 replies.Add(new Reply { Set = Query(Translate(t, vars, out var qp), qp) });
                 return;
         }
-        using var cmd = db.CreateCommand();
-        cmd.CommandText = Translate(t, vars, out var ps);
-        foreach (var kv in ps) cmd.Parameters.AddWithValue(kv.Key, kv.Value);
+        using var cmd = Command(Translate(t, vars, out var ps), ps);
         int count = cmd.ExecuteNonQuery();
         byte code = s.Kind switch { "INSERT" => 0xC3, "UPDATE" => 0xC5, "DELETE" => 0xC4, _ => 0 };
         replies.Add(new Reply { Count = code == 0 ? -1 : count, Cmd = code });
@@ -294,11 +290,17 @@ public class Engine
 
     object Eval(List<Tok> expr, Dictionary<string, object> vars) => Scalar("select " + Translate(expr, vars, out var p), p);
 
-    object Scalar(string sql, Dictionary<string, object> ps)
+    SqliteCommand Command(string sql, Dictionary<string, object> ps)
     {
-        using var c = db.CreateCommand();
+        var c = db.CreateCommand();
         c.CommandText = sql;
         foreach (var kv in ps) c.Parameters.AddWithValue(kv.Key, kv.Value);
+        return c;
+    }
+
+    object Scalar(string sql, Dictionary<string, object> ps)
+    {
+        using var c = Command(sql, ps);
         var v = c.ExecuteScalar();
         return v is DBNull ? null : v;
     }
@@ -330,9 +332,7 @@ public class Engine
 
     Result Query(string sql, Dictionary<string, object> ps)
     {
-        using var c = db.CreateCommand();
-        c.CommandText = sql;
-        foreach (var kv in ps) c.Parameters.AddWithValue(kv.Key, kv.Value);
+        using var c = Command(sql, ps);
         using var rd = c.ExecuteReader();
         var r = new Result();
         var decl = new string[rd.FieldCount];
