@@ -32,8 +32,24 @@ static class Db
         return cmd.ExecuteNonQuery();
     }
 
-    /// <summary>Puts back every table's rows from a copy of the data file.</summary>
-    public static void RestoreFrom(string file)
+    /// <summary>Copies the data now; disposing it puts every table's rows back, for tests whose pages delete what others need.</summary>
+    public static IDisposable Snapshot()
+    {
+        var copy = Path.Combine(Path.GetTempPath(), "kbase-snapshot-" + Guid.NewGuid().ToString("N") + ".db");
+        Exec("vacuum into @p", ("@p", copy));
+        return new Restore(copy);
+    }
+
+    sealed class Restore(string file) : IDisposable
+    {
+        public void Dispose()
+        {
+            RestoreFrom(file);
+            File.Delete(file);
+        }
+    }
+
+    static void RestoreFrom(string file)
     {
         using var c = Open();
         using var cmd = c.CreateCommand();

@@ -69,10 +69,7 @@ public class DingTalkTests : SiteFiles
     [Fact]
     public async Task FullSyncGivesFullDepartmentNamesAndWithDelRemovesOthers()
     {
-        var copy = Path.Combine(Path.GetTempPath(), "kbase-before-dd.db");
-        File.Delete(copy);
-        Db.Exec("vacuum into @p", ("@p", copy));
-        try
+        using (Db.Snapshot())
         {
             Db.AddUser("gone_from_dd");
             await new Web().Get("admin/UserTb_Dd.aspx?from=exe");
@@ -82,10 +79,6 @@ public class DingTalkTests : SiteFiles
             Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username='gone_from_dd'"));
             Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username not in ('zhaoliu','sunqi','zhouba')"));
             Assert.Equal(2L, Db.Scalar("select count(*) from users_users where username in ('zhaoliu','sunqi')"));
-        }
-        finally
-        {
-            Db.RestoreFrom(copy);
         }
     }
 

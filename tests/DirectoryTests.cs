@@ -43,18 +43,11 @@ public class DirectoryTests : SiteFiles
     [Fact]
     public async Task ImportWithDelRemovesUsersNotInTheDirectoryAndRebuildsDepartments()
     {
-        var copy = Path.Combine(Path.GetTempPath(), "kbase-before-ad.db");
-        File.Delete(copy);
-        Db.Exec("vacuum into @p", ("@p", copy));
-        try
+        using (Db.Snapshot())
         {
             await new Web().Get("admin/UserTb_ad.aspx?from=exe&del=1");
             Assert.Equal("CORP\\chengang,CORP\\lina,CORP\\wanglei", Db.Scalar("select group_concat(username) from (select username from users_users order by username)"));
             Assert.Equal("研发部,销售部", Db.Scalar("select group_concat(catname) from (select catname from users_dept order by catname)"));
-        }
-        finally
-        {
-            Db.RestoreFrom(copy);
         }
     }
 }

@@ -147,11 +147,8 @@ public class SettingsTests : SiteFiles
         Assert.False(File.Exists(temp));
         Assert.True(Directory.Exists(Path.GetDirectoryName(temp)));
 
-        var copy = Path.Combine(Path.GetTempPath(), "kbase-before-clear.db");
-        File.Delete(copy);
-        Db.Exec("vacuum into @p", ("@p", copy));
         long users = (long)Db.Scalar("select count(*) from users_users");
-        try
+        using (Db.Snapshot())
         {
             await web.Submit("btn_del");
             Assert.Equal(0L, Db.Scalar("select count(*) from kb_news"));
@@ -164,10 +161,6 @@ public class SettingsTests : SiteFiles
             Assert.Contains("操作成功", web.Html);
             Assert.Equal(1L, Db.Scalar("select count(*) from sqlite_master where name='kb_tags'"));
             Assert.Equal(users, Db.Scalar("select count(*) from users_users"));
-        }
-        finally
-        {
-            Db.RestoreFrom(copy);
         }
     }
 }

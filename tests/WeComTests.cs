@@ -74,20 +74,13 @@ public class WeComTests : SiteFiles
     [Fact]
     public async Task FullSyncWithDelRemovesUsersNoLongerInWeCom()
     {
-        var copy = Path.Combine(Path.GetTempPath(), "kbase-before-qywx.db");
-        File.Delete(copy);
-        Db.Exec("vacuum into @p", ("@p", copy));
-        try
+        using (Db.Snapshot())
         {
             Db.AddUser("left_company");
             await new Web().Get("admin/UserTb_Qywx.aspx?from=exe&del=1");
             Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username='left_company'"));
             Assert.Equal("总公司-研发部", Db.Scalar("select department from users_users where username='lisi'"));
             Assert.Equal(3L, Db.Scalar("select count(*) from users_users"));
-        }
-        finally
-        {
-            Db.RestoreFrom(copy);
         }
     }
 
