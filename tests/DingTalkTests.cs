@@ -114,6 +114,11 @@ public class DingTalkTests : SiteFiles
         Assert.Contains("账户被禁用", await again.Get("dd/autologin.aspx"));
         Db.Exec("update users_users set isenable=1 where username='sunqi'");
 
+        var forged = new Web();
+        forged.Cookies.Add(new System.Net.Cookie("ddusername", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("sunqi")), "/", "127.0.0.1"));
+        Assert.Contains("账户错误", await forged.Get("dd/autologin.aspx"));
+        Assert.False(forged.SignedIn);
+
         await again.Get("dd/AutoLogin2.aspx?code=forged", follow: false);
         Assert.EndsWith("deny.aspx?errcode=errcode_is_40078", again.Location);
     }

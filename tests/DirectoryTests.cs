@@ -9,10 +9,15 @@ public class DirectoryTests : SiteFiles
     public async Task DirectoryPasswordSignsInAndCreatesTheUserAndProfileGivesTheNotice()
     {
         UseDirectory();
-        Db.Exec("delete from users_users where username='lina'");
+        Db.Exec("delete from users_users where username in ('lina','CORP\\lina')");
         var web = await Web.SignIn("lina", "Passw0rd");
         Assert.True(web.SignedIn);
-        Assert.Equal(1L, Db.Scalar("select count(*) from users_users where username='lina'"));
+        Assert.Equal("研发部|lina@corp.local", Db.Scalar("select department || '|' || email from users_users where username='CORP\\lina'"));
+        Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username='lina'"));
+
+        Db.Exec("update users_users set department='旧部门' where username='CORP\\lina'");
+        Assert.True((await Web.SignIn("CORP\\lina", "Passw0rd")).SignedIn);
+        Assert.Equal("研发部", Db.Scalar("select department from users_users where username='CORP\\lina'"));
 
         await web.Get("myprofile.aspx");
         await web.Submit("submit", new() { ["address"] = "B-2" });

@@ -96,6 +96,16 @@ namespace DNHelper
         }
 
         /// <summary>
+        /// 按账号查找域用户，账号可写作 DOMAIN\account；找不到返回 null
+        /// </summary>
+        public static ADUserInfo FindByAccount(string user)
+        {
+            string account = user.Contains("\\") ? user.Split('\\')[1] : user;
+            List<ADUserInfo> list = SearchAdUsers("(sAMAccountName=" + account.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29") + ")");
+            return list.Count == 0 ? null : list[0];
+        }
+
+        /// <summary>
         /// 以该账号绑定目录验证密码；账号可写作 DOMAIN\account
         /// </summary>
         public static bool LoginByAccount(string user, string password)
@@ -104,13 +114,12 @@ namespace DNHelper
             {
                 return false;
             }
-            string account = user.Contains("\\") ? user.Split('\\')[1] : user;
-            List<ADUserInfo> list = SearchAdUsers("(sAMAccountName=" + account.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29") + ")");
-            if (list.Count == 0)
+            ADUserInfo info = FindByAccount(user);
+            if (info == null)
             {
                 return false;
             }
-            string dn = list[0].ADPath.Substring(list[0].ADPath.LastIndexOf('/') + 1);
+            string dn = info.ADPath.Substring(info.ADPath.LastIndexOf('/') + 1);
             try
             {
                 DirectoryEntry entry = GetEntry(Helper.GetWebconfig("ad_domain"), dn, password);

@@ -165,12 +165,22 @@ namespace DNHelper
 
         public static string SimpleEncryptStr(string str)
         {
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(str ?? ""));
+            byte[] data = System.Web.Security.MachineKey.Protect(Encoding.UTF8.GetBytes(str ?? ""), "ddusername");
+            return HttpServerUtility.UrlTokenEncode(data);
         }
 
         public static string SimpleDecryptStr(string str)
         {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(str ?? ""));
+            try
+            {
+                byte[] data = HttpServerUtility.UrlTokenDecode(str ?? "");
+                byte[] plain = data == null ? null : System.Web.Security.MachineKey.Unprotect(data, "ddusername");
+                return plain == null ? "" : Encoding.UTF8.GetString(plain);
+            }
+            catch
+            {
+                return "";
+            }
         }
 
         public static void SetCheckBoxListValue(string values, CheckBoxList cbl)

@@ -209,13 +209,22 @@ namespace DNHelper
         }
 
         /// <summary>
-        /// 域账号已验证后登录，本地没有时创建
+        /// 域账号已验证后以 DOMAIN\account 登录，并像域用户同步一样写入目录中的资料：本地没有时创建，已有时更新
         /// </summary>
         public static int LoginAd(string username)
         {
-            SqlParameter[] p = { new SqlParameter("@username", username) };
-            DBHelper.Instance.ExeNonquery("if(not exists(select * from users_users where username=@username)) begin insert into users_users(username,displayname) values(@username,@username) end", p);
-            DataTable dt = DBHelper.Instance.ExeDataSet("select * from users_users where username=@username", new SqlParameter[] { new SqlParameter("@username", username) }).Tables[0];
+            ADUserInfo item = ADHelper.FindByAccount(username);
+            SqlParameter[] p = {
+                new SqlParameter("@username", item.Username), new SqlParameter("@city", item.City), new SqlParameter("@office", item.Office),
+                new SqlParameter("@tel", item.Tel), new SqlParameter("@fax", item.Fax), new SqlParameter("@email", item.Email), new SqlParameter("@title", item.Title),
+                new SqlParameter("@department", item.Department), new SqlParameter("@company", item.Company), new SqlParameter("@displayname", item.DisplayName),
+                new SqlParameter("@mobile", item.Mobile), new SqlParameter("@adpath", item.ADPath), new SqlParameter("@domain", item.Username.Split('\\')[0])
+            };
+            DBHelper.Instance.ExeNonquery(@"if(not exists(select * from users_users where username=@username))
+                begin insert into users_users(adpath,username,city,office,tel,fax,email,title,department,company,displayname,mobile,area)
+                values(@adpath,@username,@city,@office,@tel,@fax,@email,@title,@department,@company,@displayname,@mobile,@domain) end
+                else begin update users_users set department=@department,email=@email,tel=@tel,office=@office where username=@username end", p);
+            DataTable dt = DBHelper.Instance.ExeDataSet("select * from users_users where username=@username", new SqlParameter[] { new SqlParameter("@username", item.Username) }).Tables[0];
             SignIn(dt.Rows[0]);
             return int.Parse(dt.Rows[0]["uid"].ToString());
         }
