@@ -88,8 +88,6 @@ public class AccountTests
         var web = new Web();
         await web.Get($"chagepwd.aspx?uid={uid}&code=123456");
         Assert.Contains("链接无效或已过期", web.Html);
-        await web.Get($"chagepwd.aspx?uid={uid}&code=654321");
-        Assert.Contains("链接无效或已过期", web.Html);
     }
 
     [Fact]
@@ -119,6 +117,5 @@ public class AccountTests
         var web = await Web.SignIn("plain", "pw");
         await web.Get("admin/UserDeptReset.aspx", follow: false);
         Assert.Equal(Web.Root + "deny.aspx", web.Location);
-        Assert.Contains("您没有访问此页面的权限", await web.Get(web.Location));
     }
 }

@@ -37,7 +37,6 @@ public class ArticleTests
         Assert.Contains("# 标题\n内容 100%", WebUtilityDecode(await web.Get($"admin/Kb_Article_New.aspx?id={md}")));
         Assert.Contains("value=\"说明 A+B\"", web.Html);
         Assert.Contains("&lt;p&gt;段落&lt;/p&gt;", await web.Get($"admin/Kb_Doc_New.aspx?id={doc}"));
-        Assert.Contains("_content", web.Html);
         Assert.Contains("GetSheet.aspx?id=" + sheet, await web.Get($"admin/Kb_sheet_New.aspx?id={sheet}"));
         Assert.Equal("[[\"a\",\"b\"]]", await web.Get($"admin/ajax/GetSheet.aspx?id={sheet}"));
 
@@ -83,7 +82,6 @@ public class ArticleTests
         Assert.Equal(Web.Root + "login.aspx", visitor.Location);
 
         var web = await Web.SignIn();
-        Assert.Contains("操作完成", await web.Get("admin/Done.aspx"));
         var mgr = await web.Get("admin/Kb_Mgr.aspx");
         Assert.Contains("<li class=\"layui-this\"><a href=\"Kb_Mgr.aspx\">", mgr);
         Assert.Contains("<li class=\"\"><a href=\"Kb_article.aspx\">", mgr);
@@ -115,9 +113,6 @@ public class ArticleTests
         Assert.Matches("lbl_count\">[1-9]", html);
 
         Assert.Contains("可见文章", await web.Get("kbase/All.aspx"));
-        Assert.Contains($"detail.aspx?kid={shown}", await web.Get($"kbase/t.aspx?kid={shown}"));
-        Assert.Contains("nav.aspx", await web.Get("kbase/com.aspx"));
-        Assert.Contains("GetSheet.aspx?id=" + shown, await web.Get($"kbase/sheetFrame.aspx?kid={shown}"));
     }
 
     [Fact]

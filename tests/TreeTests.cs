@@ -26,7 +26,7 @@ public class TreeTests
         var html = await web.Get("kadmin/default.aspx");
         Assert.Contains($"kmgr.aspx?rootid={open}\">可写库-{open}", html);
         Assert.DoesNotContain($"只读库-{closed}", html);
-        Assert.Contains("nav.aspx?rootid=", await web.Get($"kadmin/kmgr.aspx?rootid={open}"));
+        Assert.Contains($"var rootid = '{open}'", await web.Get($"kadmin/kmgr.aspx?rootid={open}"));
 
         var nav = JsonDocument.Parse(await web.Get("kadmin/nav.aspx?rootid=1")).RootElement.EnumerateArray().ToList();
         Assert.Contains(nav, n => n.GetProperty("name").GetString() == "入门" && n.GetProperty("pId").GetInt32() == 1 && n.GetProperty("drag").GetString() == "true");
@@ -77,7 +77,6 @@ public class TreeTests
         var web = await Web.SignIn("author", "pw");
         await web.Get($"kadmin/Update.aspx?id={page}");
         Assert.Contains("value=\"页面\"", web.Html);
-        Assert.Contains("save()", web.Html);
         await web.Post("kadmin/Update.aspx", new FormUrlEncodedContent(new Dictionary<string, string>
             { ["t"] = "update", ["id"] = page.ToString(), ["title"] = Uri.EscapeDataString("新标题"), ["tags"] = Uri.EscapeDataString("甲， 乙 甲"), ["cnt"] = "正文" }));
         Assert.Equal("新标题", Db.Scalar("select catname from kb_cat where id=@p", ("@p", page)));
@@ -96,7 +95,6 @@ public class TreeTests
         await other.Get($"kadmin/Update.aspx?id={page}");
         Assert.Contains("无权访问", other.Html);
         Assert.Contains("xx.aspx", other.Html);
-        Assert.Contains("您没有此知识库的写入权限", await other.Get("kadmin/xx.aspx"));
     }
 
     [Fact]

@@ -100,7 +100,7 @@ public class UserAdminTests
         long uid = Db.AddUser("editor1", "", "editors");
         await web.Get("admin/UserQuery.aspx?name=editors");
         Assert.Contains("editor1", web.Html);
-        Assert.Contains("lt_number", web.Html.Replace("共 1 人", "lt_number"));
+        Assert.Contains("共 1 人", web.Html);
         long membership = (long)Db.Scalar("select id from users_usersinroles where uid=@u", ("@u", uid));
         await web.Get($"admin/UserRemoveRole.aspx?id={membership}");
         Assert.Equal(0L, Db.Scalar("select count(*) from users_usersinroles where uid=@u", ("@u", uid)));

@@ -67,25 +67,23 @@ namespace DNHelper
             DirectoryEntry entry = GetEntry(domain, Helper.GetWebconfig("ad_user"), Helper.GetWebconfig("ad_password"));
             DirectorySearcher searcher = new DirectorySearcher(entry, "(&(objectClass=user)(sAMAccountName=*)" + filter + ")");
             Release(entry, searcher);
+            searcher.SearchScope = SearchScope.Subtree;
+            foreach (SearchResult sr in searcher.FindAll())
             {
-                searcher.SearchScope = SearchScope.Subtree;
-                foreach (SearchResult sr in searcher.FindAll())
-                {
-                    ADUserInfo info = new ADUserInfo();
-                    info.Username = netbios + "\\" + Prop(sr, "sAMAccountName");
-                    info.City = Prop(sr, "l");
-                    info.Office = Prop(sr, "physicalDeliveryOfficeName");
-                    info.Tel = Prop(sr, "telephoneNumber");
-                    info.Fax = Prop(sr, "facsimileTelephoneNumber");
-                    info.Email = Prop(sr, "mail");
-                    info.Title = Prop(sr, "title");
-                    info.Department = Prop(sr, "department");
-                    info.Company = Prop(sr, "company");
-                    info.DisplayName = Prop(sr, "displayName");
-                    info.Mobile = Prop(sr, "mobile");
-                    info.ADPath = sr.Path;
-                    list.Add(info);
-                }
+                ADUserInfo info = new ADUserInfo();
+                info.Username = netbios + "\\" + Prop(sr, "sAMAccountName");
+                info.City = Prop(sr, "l");
+                info.Office = Prop(sr, "physicalDeliveryOfficeName");
+                info.Tel = Prop(sr, "telephoneNumber");
+                info.Fax = Prop(sr, "facsimileTelephoneNumber");
+                info.Email = Prop(sr, "mail");
+                info.Title = Prop(sr, "title");
+                info.Department = Prop(sr, "department");
+                info.Company = Prop(sr, "company");
+                info.DisplayName = Prop(sr, "displayName");
+                info.Mobile = Prop(sr, "mobile");
+                info.ADPath = sr.Path;
+                list.Add(info);
             }
             return list;
         }

@@ -99,11 +99,6 @@ namespace DNHelper
             return "";
         }
 
-        public static void UpdateConfigValue(string path, DataTable dt, string key, string value)
-        {
-            UpdateConfigValue(path, dt, new string[] { key }, new string[] { value });
-        }
-
         public static void UpdateConfigValue(string path, DataTable dt, string[] keys, string[] values)
         {
             for (int i = 0; i < keys.Length; i++)

@@ -41,11 +41,6 @@ namespace DNHelper
             HttpRuntime.Cache.Insert(key, level);
         }
 
-        public bool MayReadTree
-        {
-            get { return level >= 0; }
-        }
-
         public bool MayWriteTree
         {
             get { return level >= 1; }

@@ -28,13 +28,11 @@ namespace DNHelper
         public string mobile;
         public string email;
         public string telephone;
-        public int status;
     }
 
     public class qywxBasicInfo
     {
         public string UserId;
-        public string DeviceId;
     }
 
     /// <summary>

@@ -39,16 +39,13 @@ namespace Dd
 
     public class DdSnsUserinfo
     {
-        public string nick { get; set; }
-        public string unionid { get; set; }
-        public string openid { get; set; }
+        public string unionid;
     }
 
     public class DdLoginResult
     {
-        public int errcode { get; set; }
-        public string errmsg { get; set; }
-        public DdSnsUserinfo user_info { get; set; }
+        public int errcode;
+        public DdSnsUserinfo user_info;
     }
 
     public class DdHttpUtility

@@ -1,4 +1,4 @@
-// Runs T-SQL batches on SQLite: control flow (IF/ELSE, BEGIN/END), variables (DECLARE, SET, SELECT @v=), and each
+// Part of the SQL Server stand-in: runs T-SQL batches on SQLite: control flow (IF/ELSE, BEGIN/END), variables (DECLARE, SET, SELECT @v=), and each
 // statement rewritten to SQLite (brackets, TOP, NOLOCK, string +, T-SQL functions, CREATE TABLE types, TRUNCATE, BACKUP).
 using System.Globalization;
 using System.Text;
@@ -120,7 +120,7 @@ public class Engine
             else
             {
                 string two = i + 1 < s.Length ? s.Substring(i, 2) : "";
-                if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>" or "+=" or "-=" or "||") { list.Add(new Tok('p', two)); i += 2; }
+                if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>" or "||") { list.Add(new Tok('p', two)); i += 2; }
                 else { list.Add(new Tok('p', c.ToString())); i++; }
             }
         }
@@ -133,7 +133,7 @@ public class Engine
         while (i < t.Count && t[i].Text == ";") i++;
         if (i >= t.Count) return null;
         string k = t[i].U;
-        if (k == "BEGIN" && !(i + 1 < t.Count && t[i + 1].U is "TRAN" or "TRANSACTION"))
+        if (k == "BEGIN")
         {
             i++;
             var b = new Block();
@@ -224,13 +224,10 @@ public class Engine
             case "SET":
                 if (t.Count > 2 && t[1].Kind == 'v')
                 {
-                    object v = Eval(t.Skip(3).ToList(), vars);
-                    if (t[2].Text == "+=") v = Functions.Add(vars.GetValueOrDefault(t[1].Text), v);
-                    vars[t[1].Text] = v;
+                    vars[t[1].Text] = Eval(t.Skip(3).ToList(), vars);
                 }
                 return;
             case "USE": case "PRINT": return;
-            case "BEGIN": case "COMMIT": case "ROLLBACK": return;
             case "TRUNCATE":
             {
                 string table = t[^1].Text;
@@ -263,7 +260,7 @@ public class Engine
                 if (t.Count > 1 && t[1].U == "TABLE") { Exec(CreateTable(t)); replies.Add(new Reply()); return; }
                 break;
             case "SELECT":
-                int first = t.Count > 2 && t[1].U == "TOP" ? (t[2].Text == "(" ? 5 : 3) : 1;
+                int first = t.Count > 2 && t[1].U == "TOP" ? 3 : 1;
                 if (t.Count > first + 1 && t[first].Kind == 'v' && t[first + 1].Text == "=") { AssignSelect(t, first, vars); return; }
                 replies.Add(new Reply { Set = Query(Translate(t, vars, out var qp), qp) });
                 return;
@@ -376,9 +373,7 @@ public class Engine
     // ---------- T-SQL to SQLite ----------
     static readonly Dictionary<string, string> Renames = new(StringComparer.OrdinalIgnoreCase)
     {
-        ["isnull"] = "ifnull", ["len"] = "length", ["substring"] = "substr", ["charindex"] = "tsql_charindex", ["left"] = "tsql_left",
-        ["right"] = "tsql_right", ["scope_identity"] = "last_insert_rowid", ["datediff"] = "tsql_datediff", ["dateadd"] = "tsql_dateadd",
-        ["datepart"] = "tsql_datepart", ["convert"] = "tsql_convert", ["year"] = "tsql_year", ["month"] = "tsql_month", ["day"] = "tsql_day",
+        ["isnull"] = "ifnull", ["substring"] = "substr", ["scope_identity"] = "last_insert_rowid", ["datediff"] = "tsql_datediff",
     };
 
     static readonly bool Trace = Environment.GetEnvironmentVariable("SQL_TRACE") == "1";
@@ -448,57 +443,14 @@ public class Engine
                 o.Add(x.Text == "||" ? "||" : x.Text);
             }
             else if (u == "WITH" && next == "(" && i + 2 < t.Count && t[i + 2].U == "NOLOCK") i += 3;
-            else if (u == "TOP" && i + 1 < t.Count)
-            {
-                i += next == "(" ? 2 : 1;
-                var n = t[i];
-                if (next == "(") i++;
-                if (n.Kind == 'v') ps[n.Text] = vars.GetValueOrDefault(n.Text) ?? DBNull.Value;
-                limits.Add((depth, n.Text));
-            }
+            else if (u == "TOP" && i + 1 < t.Count) limits.Add((depth, t[++i].Text));
             else if (u == "GETDATE" && next == "(") { o.Add("datetime('now','localtime')"); i += 2; }
-            else if (u == "GETUTCDATE" && next == "(") { o.Add("datetime('now')"); i += 2; }
-            else if (u == "NEWID" && next == "(") { o.Add("lower(hex(randomblob(16)))"); i += 2; }
-            else if (u == "@@IDENTITY") o.Add("last_insert_rowid()");
-            else if (u == "@@ROWCOUNT") o.Add("changes()");
-            else if (u is "DATEDIFF" or "DATEADD" or "DATEPART" && next == "(") { o.Add(Renames[u]); o.Add("("); o.Add("'" + t[i + 2].Text + "'"); i += 2; depth++; }
-            else if (u == "CONVERT" && next == "(")
-            {
-                int k = i + 2;
-                var type = new StringBuilder();
-                while (k < t.Count && t[k].Text != ",") type.Append(t[k++].Text);
-                o.Add("tsql_convert"); o.Add("("); o.Add("'" + type.ToString().Replace("'", "''") + "'");
-                depth++;
-                i = k - 1;
-            }
-            else if (u == "AS" && o.Count > 0 && IsCastType(t, i))
-            {
-                o.Add("as");
-                string tn = t[i + 1].U;
-                o.Add(tn.Contains("INT") || tn == "BIT" ? "integer" : tn is "FLOAT" or "REAL" or "DECIMAL" or "NUMERIC" or "MONEY" ? "real" : "text");
-                i += 1;
-                if (i + 1 < t.Count && t[i + 1].Text == "(") { while (t[i].Text != ")") i++; }
-            }
+            else if (u == "DATEDIFF" && next == "(") { o.Add(Renames[u]); o.Add("("); o.Add("'" + t[i + 2].Text + "'"); i += 2; depth++; }
             else if (Renames.TryGetValue(x.Text, out var r) && next == "(") o.Add(r);
             else o.Add(x.Text);
         }
         while (limits.Count > 0) { o.Add("limit " + limits[^1].n); limits.RemoveAt(limits.Count - 1); }
         return string.Join(" ", Plus(o));
-    }
-
-    static bool IsCastType(List<Tok> t, int i)
-    {
-        if (i + 1 >= t.Count) return false;
-        string tn = t[i + 1].U;
-        if (!Regex.IsMatch(tn, "^(N?VARCHAR|N?CHAR|N?TEXT|INT|BIGINT|SMALLINT|TINYINT|BIT|FLOAT|REAL|DECIMAL|NUMERIC|MONEY|DATETIME|DATE)$")) return false;
-        // inside cast( ... as type )
-        int depth = 0;
-        for (int k = i - 1; k >= 0; k--)
-        {
-            if (t[k].Text == ")") depth++;
-            if (t[k].Text == "(") { if (depth == 0) return k > 0 && t[k - 1].U == "CAST"; depth--; }
-        }
-        return false;
     }
 
     static readonly HashSet<string> Bounds = new(StringComparer.OrdinalIgnoreCase) { ",", ";", "=", "<", ">", "<=", ">=", "<>", "!=", "!<", "!>",

@@ -109,7 +109,6 @@ class Session
                 case 0x01: Send(4, Batch(data)); break;
                 case 0x03: Send(4, Rpc(data)); break;
                 case 0x06: var w = new W(); w.Done(0xFD, 0x20, 0, 0); Send(4, w.ToArray()); break;
-                case 0x0E: var t = new W(); t.Done(0xFD, 0, 0, 0); Send(4, t.ToArray()); break;
                 default: throw new InvalidDataException("packet type " + type);
             }
         }

@@ -66,7 +66,7 @@ class Handler(BaseHTTPRequestHandler):
         if path == '/department/list':
             return self.reply({'errcode': 0, 'errmsg': 'ok', 'department': data['departments']})
         if path == '/user/list':
-            depts = subtree(int(q.get('department_id', 1))) if q.get('fetch_child') == '1' else {int(q.get('department_id', 1))}
+            depts = subtree(int(q.get('department_id', 1)))
             users = [u for u in data['users'] if set(u['department']) & depts]
             return self.reply({'errcode': 0, 'errmsg': 'ok', 'userlist': users})
         if path == '/user/get':

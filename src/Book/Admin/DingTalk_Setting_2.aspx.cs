@@ -48,7 +48,7 @@ namespace Book.Admin
         protected void btn_save_Click(object sender, EventArgs e)
         {
             System.Data.DataTable dt = Helper.ReadConfigXml(xml);
-            Helper.UpdateConfigValue(xml, dt, "Login_DingTalk_URL", this.txt_Login_Book_Login_URL.Text.Trim());
+            Helper.UpdateConfigValue(xml, dt, new string[] { "Login_DingTalk_URL" }, new string[] { this.txt_Login_Book_Login_URL.Text.Trim() });
             Dd.DdParam.DeleteToken();
             Helper.Result((Page)this, "操作成功");
         }
