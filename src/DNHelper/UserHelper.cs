@@ -220,11 +220,11 @@ namespace DNHelper
                 new SqlParameter("@department", item.Department), new SqlParameter("@company", item.Company), new SqlParameter("@displayname", item.DisplayName),
                 new SqlParameter("@mobile", item.Mobile), new SqlParameter("@adpath", item.ADPath), new SqlParameter("@domain", item.Username.Split('\\')[0])
             };
-            DBHelper.Instance.ExeNonquery(@"if(not exists(select * from users_users where username=@username))
+            DataTable dt = DBHelper.Instance.ExeDataSet(@"if(not exists(select * from users_users where username=@username))
                 begin insert into users_users(adpath,username,city,office,tel,fax,email,title,department,company,displayname,mobile,area)
                 values(@adpath,@username,@city,@office,@tel,@fax,@email,@title,@department,@company,@displayname,@mobile,@domain) end
-                else begin update users_users set department=@department,email=@email,tel=@tel,office=@office where username=@username end", p);
-            DataTable dt = DBHelper.Instance.ExeDataSet("select * from users_users where username=@username", new SqlParameter[] { new SqlParameter("@username", item.Username) }).Tables[0];
+                else begin update users_users set department=@department,email=@email,tel=@tel,office=@office where username=@username end
+                select * from users_users where username=@username", p).Tables[0];
             SignIn(dt.Rows[0]);
             return int.Parse(dt.Rows[0]["uid"].ToString());
         }
