@@ -249,7 +249,7 @@ public class PageTreeHelper1
             {
                 foreach (DataRow dr in listRow)
                 {
-                    treesb.Append("{\"href\":\"#catid=" + dr[idCol] + "\",\"link\":\"false\",\"text\":\"" + dr[txtCol] + "\",\"tags\":\"" + dr[idCol] + "\"");
+                    treesb.Append("{\"href\":\"#catid=" + dr[idCol] + "\",\"link\":\"false\",\"text\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr[txtCol].ToString()) + "\",\"tags\":\"" + dr[idCol] + "\"");
 
                     if (tabel.Select(string.Format("{0}='{1}'", rela, dr[idCol])).Length > 0)
                     {

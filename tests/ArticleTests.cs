@@ -44,6 +44,7 @@ public class ArticleTests
         Assert.Equal("新标题|新内容|2", Db.Scalar("select title || '|' || contents || '|' || catid from kb_news where id=@a", ("@a", md)));
         await web.Post("admin/ajax/News.aspx", Form(("t", "delsheet"), ("id", sheet.ToString())));
         Assert.Equal(1L, Db.Scalar("select isdeleted from kb_news where id=@c", ("@c", sheet)));
+        Assert.Equal("", await new Web().Get($"admin/ajax/GetSheet.aspx?id={sheet}"));
         Assert.DoesNotContain($"id={sheet}\"", await web.Get("admin/Kb_article.aspx"));
 
         var visitor = new Web();
@@ -81,6 +82,7 @@ public class ArticleTests
         await visitor.Get("admin/Done.aspx", follow: false);
         Assert.Equal(Web.Root + "login.aspx", visitor.Location);
 
+        NewCategory("3\" 屏幕\\配件");
         var web = await Web.SignIn();
         var mgr = await web.Get("admin/Kb_Mgr.aspx");
         Assert.Contains("<li class=\"layui-this\"><a href=\"Kb_Mgr.aspx\">", mgr);
@@ -89,6 +91,7 @@ public class ArticleTests
         var tree = JsonDocument.Parse(await web.Get("admin/TreeJson.aspx")).RootElement;
         var root = tree.EnumerateArray().First(n => n.GetProperty("text").GetString().StartsWith("产品手册"));
         Assert.Contains(root.GetProperty("nodes").EnumerateArray(), n => n.GetProperty("text").GetString().StartsWith("入门【"));
+        Assert.Contains(root.GetProperty("nodes").EnumerateArray(), n => n.GetProperty("text").GetString().StartsWith("3\" 屏幕\\配件【"));
     }
 
     [Fact]
@@ -151,6 +154,8 @@ public class ArticleTests
         await admin.Post("kbase/audit.aspx", Form(("t", "pass"), ("id", page.ToString())));
         Assert.Equal("改稿一", Db.Scalar("select contents from kb_cat where id=@p", ("@p", page)));
         Assert.Equal(0L, Db.Scalar("select count(*) from kb_draft where kid=@p", ("@p", page)));
+        await admin.Post("kbase/audit.aspx", Form(("t", "pass"), ("id", page.ToString())));
+        Assert.Equal("改稿一", Db.Scalar("select contents from kb_cat where id=@p", ("@p", page)));
 
         await user.Post("kbase/Edit.aspx", Form(("t", "update"), ("id", page.ToString()), ("cnt", "改稿二")));
         await admin.Post("kbase/audit.aspx", Form(("t", "deny"), ("id", page.ToString())));

@@ -31,6 +31,9 @@ public class DingTalkTests : SiteFiles
         string logo = File.ReadAllText(Path.Combine(Paths.Site, "template/dd_logo_img.txt"));
         Assert.True(File.Exists(Path.Combine(Paths.Site, logo.TrimStart('~', '/'))));
         Assert.Contains(logo, await web.Get("admin/DingTalk_Setting_2.aspx"));
+        await Task.Delay(1100);
+        await web.Submit(web.Name("btn_upload"));
+        Assert.Equal(logo, File.ReadAllText(Path.Combine(Paths.Site, "template/dd_logo_img.txt")));
 
         await web.Get("admin/DingTalk_Setting_3.aspx");
         await web.Submit(web.Name("btn_save"), new() { [web.Name("cb_wx_notice")] = "on" });
@@ -51,6 +54,8 @@ public class DingTalkTests : SiteFiles
         Db.Exec("delete from dd_users; delete from users_users where username in ('zhaoliu','sunqi','zhouba')");
         await web.Get("admin/DingTalk_Dept_Tongbu.aspx");
         await web.Submit("btn_dept_tb");
+        Assert.Equal("产品部:1,设计组:2", Db.Scalar("select group_concat(deptname || ':' || parentid) from (select * from dd_dept order by deptid)"));
+        await web.Get("admin/DingTalk_Dept_Tongbu.aspx?from=exe");
         Assert.Equal("产品部:1,设计组:2", Db.Scalar("select group_concat(deptname || ':' || parentid) from (select * from dd_dept order by deptid)"));
         await web.Get("admin/DingTalk_Users_Tongbu.aspx?from=exe");
         Assert.Equal("设计组", Db.Scalar("select department from dd_users where username='zhaoliu'"));
@@ -75,7 +80,10 @@ public class DingTalkTests : SiteFiles
             await new Web().Get("admin/UserTb_Dd.aspx?from=exe");
             Assert.Equal("产品部-设计组", Db.Scalar("select department from users_users where username='zhaoliu'"));
             Assert.Equal(1L, Db.Scalar("select count(*) from users_users where username='gone_from_dd'"));
+            Db.Exec("update dd_users set title='旧职位' where username='zhaoliu'");
             await new Web().Get("admin/UserTb_Dd.aspx?from=exe&del=1");
+            Assert.Equal(2L, Db.Scalar("select count(*) from dd_dept"));
+            Assert.Equal("设计师", Db.Scalar("select title from users_users where username='zhaoliu'"));
             Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username='gone_from_dd'"));
             Assert.Equal(0L, Db.Scalar("select count(*) from users_users where username not in ('zhaoliu','sunqi','zhouba')"));
             Assert.Equal(2L, Db.Scalar("select count(*) from users_users where username in ('zhaoliu','sunqi')"));

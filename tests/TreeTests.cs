@@ -83,9 +83,24 @@ public class TreeTests
         Assert.Equal("甲,乙", Db.Scalar("select tags from kb_cat where id=@p", ("@p", page)));
         Assert.Equal("甲,乙", Db.Scalar("select group_concat(tag) from (select tag from kb_tags where kid=@p order by id)", ("@p", page)));
 
+        await web.Post("kadmin/Update.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { ["t"] = "update", ["id"] = "999999", ["title"] = "x", ["tags"] = "", ["cnt"] = "x" }));
+        Assert.Equal(System.Net.HttpStatusCode.InternalServerError, web.Status);
+
+        await Op(web, $"t=del&pid={sheet}");
+        await Op(web, $"t=update&pid={sheet}&name=改");
+        Assert.Equal("表", Db.Scalar("select catname from kb_cat where id=@p", ("@p", sheet)));
+        long mine = long.Parse(await Op(web, $"t=add&pid={root}&name=自己的&doctype=md"));
+        await Op(web, $"t=del&pid={mine}");
+        Assert.Equal(0L, Db.Scalar("select count(*) from kb_cat where id=@m", ("@m", mine)));
+
         await web.Get($"kadmin/xls.aspx?id={sheet}");
         Assert.DoesNotContain("保存", web.Html);
-        await web.Post($"kadmin/xls.aspx?id={sheet}", new FormUrlEncodedContent(new Dictionary<string, string> { ["t"] = "update", ["title"] = "表二", ["tags"] = "丁", ["cnt"] = "a,b" }));
+        FormUrlEncodedContent Save() => new(new Dictionary<string, string> { ["t"] = "update", ["title"] = "表二", ["tags"] = "丁", ["cnt"] = "a,b" });
+        await web.Post($"kadmin/xls.aspx?id={sheet}", Save());
+        Assert.Contains("无权访问", web.Html);
+        Assert.Equal("表", Db.Scalar("select catname from kb_cat where id=@p", ("@p", sheet)));
+        Db.Exec("update kb_cat set createuid=@u where id=@p", ("@u", author), ("@p", sheet));
+        await web.Post($"kadmin/xls.aspx?id={sheet}", Save());
         Assert.Equal("表二", Db.Scalar("select catname from kb_cat where id=@p", ("@p", sheet)));
         Assert.Equal("丁", Db.Scalar("select tags from kb_cat where id=@p", ("@p", sheet)));
         Assert.Contains("value=\"丁\"", await web.Get($"kadmin/xls.aspx?id={sheet}"));

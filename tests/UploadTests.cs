@@ -37,15 +37,19 @@ public class UploadTests
         Assert.Contains("请选择文件", await PostFile(web, "SimlpeUploadFile.aspx", "Button1", "f", null, null));
     }
 
+    /// <summary>The markup that the editor page's script hands to the editor, as the browser reads the string.</summary>
+    static string Inserted(string html) => System.Text.Json.JsonSerializer.Deserialize<string>("\"" + Regex.Match(html, "mceReplaceContent',false,'([^']*)'").Groups[1].Value + "\"");
+
     [Fact]
     public async Task EditorUploadHandsOnALinkOrAVideo()
     {
         var web = new Web();
-        var html = await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "manual.pdf", new byte[] { 37, 80 });
+        var html = Inserted(await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "manual.pdf", new byte[] { 37, 80 }));
         var link = Regex.Match(html, "<a href=\"(/uploads/[^\"]+\\.pdf)\">manual.pdf</a>");
         Assert.True(link.Success);
         Assert.True(File.Exists(OnDisk(link.Groups[1].Value)));
-        Assert.Matches("<video [^>]*><source src=/uploads/[^ ]+\\.mp4 />", await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "clip.mp4", new byte[] { 0 }));
+        Assert.Matches("<a href=\"/uploads/[^\"]+\\.pdf\">it&#39;s.pdf</a>", Inserted(await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "it's.pdf", new byte[] { 1 })));
+        Assert.Matches("<video [^>]*><source src=/uploads/[^ ]+\\.mp4 />", Inserted(await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "clip.mp4", new byte[] { 0 })));
         Assert.Contains("禁止上传.aspx类型的文件", await PostFile(web, "admin/UploadFile.aspx", "btn_add", "f", "x.aspx", new byte[] { 0 }));
     }
 
@@ -58,6 +62,7 @@ public class UploadTests
         Assert.True(m.Success, json);
         Assert.Equal(new byte[] { 7, 8 }, File.ReadAllBytes(OnDisk(m.Groups[1].Value)));
         Assert.Equal("{}", await web.Post("api/Upload.ashx", new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 1 }), "file", "run.sh" } }));
+        Assert.Equal("{}", await web.Post("api/Upload.ashx", new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 1 }), "file", "Photo.pn" } }));
     }
 
     static MultipartFormDataContent Chunk(string guid, int chunk, int chunks, byte[] bytes) => new()
@@ -73,10 +78,11 @@ public class UploadTests
         string whole = await web.Post("gallery/_uploadVideo.ashx", new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 5 }), "file", "v.mp4" } });
         Assert.Matches(@"^\.\./uploads/\d{4}/[0-9a-f-]+\.mp4$", whole);
         Assert.True(File.Exists(OnDisk(whole)));
+        Assert.Equal("0", await web.Post("gallery/_uploadVideo.ashx", new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 5 }), "file", "v.aspx" } }));
 
         string guid = Guid.NewGuid().ToString("N");
         var parts = Enumerable.Range(0, 11).Select(i => Encoding.ASCII.GetBytes($"<{i}>")).ToArray();
-        foreach (int i in new[] { 10, 2, 0, 1, 3, 4, 5, 6, 7, 8, 9 })
+        foreach (int i in new[] { 10, 2, 2, 0, 1, 3, 4, 5, 6, 7, 8, 9 })
             Assert.Contains("\"chunked\" :\"true\"", await web.Post("gallery/_uploadVideo.ashx", Chunk(guid, i, 11, parts[i])));
         var merge = new FormUrlEncodedContent(new Dictionary<string, string> { ["types"] = "merge", ["chunk"] = "0", ["guid"] = guid, ["fileName"] = "movie.mp4" });
         string joined = await web.Post("gallery/_uploadVideo.ashx", merge);
@@ -88,6 +94,9 @@ public class UploadTests
         Assert.False(Directory.Exists(Path.Combine(Paths.Site, "uploads", "escape")));
         var badMerge = new FormUrlEncodedContent(new Dictionary<string, string> { ["types"] = "merge", ["chunk"] = "0", ["guid"] = "..", ["fileName"] = "x.mp4" });
         Assert.Equal("0", await web.Post("gallery/_uploadVideo.ashx", badMerge));
+        await web.Post("gallery/_uploadVideo.ashx", Chunk(guid, 0, 1, new byte[] { 1 }));
+        var pageMerge = new FormUrlEncodedContent(new Dictionary<string, string> { ["types"] = "merge", ["chunk"] = "0", ["guid"] = guid, ["fileName"] = "x.aspx" });
+        Assert.Equal("0", await web.Post("gallery/_uploadVideo.ashx", pageMerge));
     }
 
     [Fact]
@@ -104,5 +113,6 @@ public class UploadTests
         string abs = await web.Post("m/ajax/save_fm.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { ["base64"] = svg, ["ext"] = ".svg", ["p"] = "abs" }));
         Assert.StartsWith(Path.Combine(Paths.Site, "uploads"), abs);
         Assert.Equal(svg, File.ReadAllText(abs));
+        Assert.Equal("", await web.Post("m/ajax/save_fm.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { ["base64"] = "<svg xmlns=\"http://www.w3.org/2000/svg\"><script>var n = 1;</script></svg>", ["ext"] = ".svg" })));
     }
 }

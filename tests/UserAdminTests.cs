@@ -47,8 +47,10 @@ public class UserAdminTests
         Assert.Contains("用户名存在", web.Html);
         Assert.Equal(1L, Db.Scalar("select count(*) from users_users where username='edited'"));
 
+        Db.Exec("update users_users set avtor='/uploads/o''neil.jpg' where uid=@u", ("@u", uid));
         await web.Get($"admin/UserEditUser.aspx?id={uid}");
         Assert.Contains("value=\"新人\"", web.Html);
+        Assert.Contains("ResetImg('/uploads/o\\u0027neil.jpg',", web.Html);
         await web.Submit("update", new() { ["title"] = "工程师", ["mobile"] = "139" });
         Assert.Equal("工程师", Db.Scalar("select title from users_users where uid=@u", ("@u", uid)));
         Assert.Equal("139", Db.Scalar("select mobile from users_users where uid=@u", ("@u", uid)));
@@ -143,7 +145,7 @@ public class UserAdminTests
         await web.Submit("Search", new() { ["txtAD"] = "popup_" });
         Assert.Contains("<option value=\"popup_user\">", web.Html);
         Assert.DoesNotContain("<option value=\"admin\">", web.Html);
-        await web.Submit("Close", new() { ["BhMover1"] = "popup_user\tpopup_user\n" });
-        Assert.Contains("parent.addValue('popup_user,')", web.Html);
+        await web.Submit("Close", new() { ["BhMover1"] = "popup_user\tpopup_user\nO'Neil\tO'Neil\n" });
+        Assert.Contains("parent.addValue('popup_user,O\\u0027Neil,')", web.Html);
     }
 }

@@ -16,7 +16,7 @@
             var q = 't=update&id=<%= HttpUtility.UrlEncode(id) %>&title=' + encodeURIComponent(encodeURIComponent(document.getElementById('txt_title').value)) +
                 '&tags=' + encodeURIComponent(encodeURIComponent(document.getElementById('txt_tags').value)) + '&cnt=' + encodeURIComponent(document.getElementById('txt_init').value);
             var x = new XMLHttpRequest(); x.open('POST', 'Update.aspx', true); x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
-            x.onload = function () { alert('已保存'); }; x.send(q);
+            x.onload = function () { alert(x.status == 200 ? '已保存' : '保存失败'); }; x.send(q);
         }
     </script>
 </body>

@@ -49,7 +49,9 @@ namespace Book
             SqlParameter[] p={new SqlParameter("@email",email)};
             SqlDataReader dr = DBHelper.Instance.ExeDataReader(sql,p);
 
-            string httptemp = System.Web.HttpContext.Current.Request.IsSecureConnection == true ? "https://" : "http://";
+            // 链接取 web.config 的站点地址，不取请求的 Host
+            Uri site = new Uri(Helper.GetWebconfig("siteurl"));
+            string httptemp = site.Scheme + "://";
 
             HttpContext context = System.Web.HttpContext.Current;
 
@@ -60,19 +62,20 @@ namespace Book
                 string uid = dr["uid"].ToString();
                 string displayname = dr["displayname"].ToString();
                 string username = dr["username"].ToString();
+                dr.Close();
                 string code = Helper.GetRand(6);
 
                 string appPath = AppHelper.GetAppPath();
                 string url = "" ;
                 if (appPath == "/")
                 {
-                    if (context.Request.Url.Port == 80)
+                    if (site.Port == 80)
                     {
-                        url = httptemp + context.Request.Url.Host + "/chagepwd.aspx?uid=" + uid + "&code=" + code;
+                        url = httptemp + site.Host + "/chagepwd.aspx?uid=" + uid + "&code=" + code;
                     }
                     else
                     {
-                        url = httptemp + context.Request.Url.Host + ":" + context.Request.Url.Port.ToString() + "/chagepwd.aspx?uid=" + uid + "&code=" + code;
+                        url = httptemp + site.Host + ":" + site.Port.ToString() + "/chagepwd.aspx?uid=" + uid + "&code=" + code;
                     }                    
                 }
                 else
@@ -82,13 +85,13 @@ namespace Book
                         appPath = appPath + "/";                        
                     }
 
-                     if (context.Request.Url.Port == 80)
+                     if (site.Port == 80)
                     {
-                        url = httptemp + context.Request.Url.Host +  appPath + "chagepwd.aspx?uid=" + uid + "&code=" + code;
+                        url = httptemp + site.Host +  appPath + "chagepwd.aspx?uid=" + uid + "&code=" + code;
                     }
                     else
                     {
-                        url = httptemp + context.Request.Url.Host + ":" + context.Request.Url.Port.ToString() + appPath + "chagepwd.aspx?uid=" + uid + "&code=" + code;
+                        url = httptemp + site.Host + ":" + site.Port.ToString() + appPath + "chagepwd.aspx?uid=" + uid + "&code=" + code;
                     }
 
                 }
@@ -112,6 +115,7 @@ namespace Book
             }
             else
             {                
+                dr.Close();
                 return false;
             }
         }

@@ -14,6 +14,7 @@ namespace Admin
         {
             if (Request.QueryString["from"] == "exe")
             {
+                DBHelper.Instance.ExeNonquery("truncate table dd_dept ");
                 ExeDept(1);
             }
         }

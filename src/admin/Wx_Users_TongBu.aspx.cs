@@ -51,7 +51,7 @@ namespace Admin
                         new SqlParameter("@username", item.userid ?? ""),
                         new SqlParameter("@displayname", item.name ?? ""),
                         new SqlParameter("@title", item.position ?? ""),
-                        new SqlParameter("@deptid", "" + item.department[0]),
+                        new SqlParameter("@deptid", "" + item.department.FirstOrDefault()),
                         new SqlParameter("@mobile", item.mobile ?? ""),
                         new SqlParameter("@email", item.email ?? ""),
                         new SqlParameter("@tel", item.telephone ?? "")

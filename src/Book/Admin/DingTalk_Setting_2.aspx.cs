@@ -40,10 +40,9 @@ namespace Book.Admin
             {
                 //存储文件到服务器路径 
                 this.f.SaveAs(Server.MapPath(url) + fileUrl);
-
+                this.txt_logo_img.Text = url + fileUrl;
+                File.WriteAllText(Server.MapPath("~/template/dd_logo_img.txt"), this.txt_logo_img.Text, System.Text.Encoding.UTF8);
             }
-            this.txt_logo_img.Text = url + fileUrl;
-            File.WriteAllText(Server.MapPath("~/template/dd_logo_img.txt"), this.txt_logo_img.Text, System.Text.Encoding.UTF8);
         }
         protected void btn_save_Click(object sender, EventArgs e)
         {

@@ -184,7 +184,7 @@ namespace oa.admin {
  
                 else
                 begin
-                  update users_users set city=@city,office=@office,tel=@tel,fax=@fax,email=@email,title=@title,department=@department,company=@company,displayname=@displayname where username=@username
+                  update users_users set city=@city,office=@office,tel=@tel,fax=@fax,email=@email,title=@title,department=@department,company=@company,displayname=@displayname,mobile=@mobile where username=@username
                 end
   
                ";

@@ -49,7 +49,7 @@ namespace Dotnet.Admin
 
 
 
-            string resteanmeId = DateTime.Now.ToString("yyyyMMddhhmmss");
+            string resteanmeId = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N").Substring(0, 8);
 
             string yuanFileName = AppHelper.GetAppPath() + "temp/T" +resteanmeId + ".jpg";
             string saveFileName = fullpath + "S" + resteanmeId + ".jpg";
@@ -71,6 +71,8 @@ namespace Dotnet.Admin
             }
 
             newOrginFile.Save(Server.MapPath(yuanFileName), System.Drawing.Imaging.ImageFormat.Bmp);
+            newOrginFile.Dispose();
+            orginFile.Dispose();
 
 
 
@@ -129,6 +131,9 @@ namespace Dotnet.Admin
             eninfopara.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, Quality);
 
             map.Save(newImagePath, jpegICIinfo, eninfopara);
+            map.Dispose();
+            im_small.Dispose();
+            im.Dispose();
 
         }
 

@@ -44,7 +44,7 @@ namespace Gallery.Gallery
                             Directory.CreateDirectory(path);
                         }
 
-                        FileStream fs = new FileStream(tempFolderPath, FileMode.Append, FileAccess.Write);
+                        FileStream fs = new FileStream(tempFolderPath, FileMode.Create, FileAccess.Write);
                         //利用FileStream建一个以chunk为名的FileStream
                         BinaryWriter writer = new BinaryWriter(fs);
 
@@ -95,7 +95,11 @@ namespace Gallery.Gallery
                             //文件夹名称
                             string tempFolderPath = GetChunkFolder(folderPath, fileguid);
                             //后续扩展名
-                            string fileExt = Path.GetExtension(Request["fileName"]);
+                            string fileExt = Path.GetExtension(Request["fileName"]).ToLower();
+                            if (!IsAllowedExt(fileExt))
+                            {
+                                throw new HttpException(400, "Invalid extension");
+                            }
                             //产生文件分块
                             string[] files = Directory.GetFiles(tempFolderPath);
                             //定义目标文件名称
@@ -132,6 +136,14 @@ namespace Gallery.Gallery
             else SaveFile(Request.Files[0]);
         }
 
+        /// <summary>
+        /// 扩展名须在 app_data/allow_ext.xml 的列表中
+        /// </summary>
+        private static bool IsAllowedExt(string ext)
+        {
+            return Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString().Split(',').Contains(ext);
+        }
+
         private static string GetChunkFolder(string baseFolder, string guid)
         {
             string basePath = Path.GetFullPath(baseFolder);
@@ -160,6 +172,11 @@ namespace Gallery.Gallery
             if (!Directory.Exists(Server.MapPath(subPath))) Directory.CreateDirectory(Server.MapPath(subPath));
             //文件扩展名
             string fileExt = Path.GetExtension(f.FileName).ToLower();
+            if (!IsAllowedExt(fileExt))
+            {
+                HttpContext.Current.Response.Write("0");
+                return;
+            }
             //获取文件名或（包含后缀）
             string fileName = System.IO.Path.GetFileName(f.FileName).Replace("&", "").Replace("#", "").Replace("'", "").Trim();
             //文本文件大小

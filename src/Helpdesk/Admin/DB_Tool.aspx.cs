@@ -54,12 +54,13 @@ namespace Helpdesk.Admin
             while (tdr.Read())
             {
                 tableName = tdr["name"].ToString().ToLower();
-                if (text_keeptable.Contains(tableName))
+                if (Array.IndexOf(text_keeptable.Split(new char[] { '\r', '\n', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries), tableName) >= 0)
                 {
                     continue;
                 }
                 sql = sql + " truncate table " + tableName + " ; ";
             }
+            tdr.Close();
             return sql;
         }
 

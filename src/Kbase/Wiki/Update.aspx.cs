@@ -73,6 +73,11 @@ namespace  Kbase.Wiki
 
                 if (Request["t"] == "update")
                 {
+                    if (!ph_op.Visible)
+                    {
+                        Helper.Result(this, "无权访问", "xx.aspx");
+                        return;
+                    }
                     string _tags = Server.UrlDecode( Request["tags"]);
                     _tags = TagHelper.Format(_tags);
                     SqlParameter[] parms = {
@@ -91,7 +96,7 @@ namespace  Kbase.Wiki
                     }
                     else
                     {
-                        sql = "update kb_cat set catname=@title,contents=@contents ,tags=@tags ,lastupdateuid=@createuid, lastupdateusername=@createusername,lastupdatedate=getdate(),createdate=getdate()  where id=@id ";
+                        sql = "update kb_cat set catname=@title,contents=@contents ,tags=@tags ,lastupdateuid=@createuid, lastupdateusername=@createusername,lastupdatedate=getdate()  where id=@id ";
                     }
 
                     DBHelper.Instance.ExeNonquery(sql, parms);
@@ -110,8 +115,10 @@ namespace  Kbase.Wiki
                 this.txt_init.Text = dr["contents"].ToString();
                 this.txt_tags.Text = dr["tags"].ToString();
             }
-            catch
-            { }
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
+            {
+                Response.StatusCode = 500;
+            }
 
         }
     }

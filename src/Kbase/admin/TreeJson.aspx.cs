@@ -91,12 +91,12 @@ namespace Kbase.admin
                         string str = "";
                         if (dr[idCol].ToString() == initcatId.ToString())
                         {
-                             str = "{\"href\":\"#" + dr[idCol]  + "\",\"link\":\"false\", \"text\":\"" + dr[txtCol]
+                             str = "{\"href\":\"#" + dr[idCol]  + "\",\"link\":\"false\", \"text\":\"" + HttpUtility.JavaScriptStringEncode(dr[txtCol].ToString())
                                 + "\", \"status\":{\"expanded\": true, \"selected\":true}";
                         }
                         else
                         {
-                             str = "{\"href\":\"#" + dr[idCol] + "\",\"link\":\"false\", \"text\":\"" + dr[txtCol]
+                             str = "{\"href\":\"#" + dr[idCol] + "\",\"link\":\"false\", \"text\":\"" + HttpUtility.JavaScriptStringEncode(dr[txtCol].ToString())
                                 + "\"";
                         }
                         

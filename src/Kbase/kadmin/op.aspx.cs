@@ -24,6 +24,14 @@ namespace Kbase.kadmin
             string pid = Request["pid"];
             string name = Request["name"];
 
+            // 高级用户可做全部操作；读写用户可新建，改名、删除、移动只限自己创建的
+            DataRow node = DBHelper.Instance.ExeDataSet("select path, createuid from kb_cat where id=" + int.Parse(t == "move" ? Request["fromid"] : pid)).Tables[0].Rows[0];
+            PageSecurity sec = new PageSecurity(int.Parse(node["path"].ToString().Split('.')[1]));
+            if (!sec.MayDesignTree && !(sec.MayWriteTree && (t == "add" || node["createuid"].ToString() == _userid.ToString())))
+            {
+                return;
+            }
+
             if (t == "add")
             {
                 string doctype = Request["doctype"];

@@ -75,6 +75,11 @@ namespace Kbase.kadmin
 
             if (Request["t"] == "update")
             {
+                if (!ph_op.Visible)
+                {
+                    Helper.Result(this, "无权访问", "xx.aspx");
+                    return;
+                }
                 _tags = TagHelper.Format(Server.UrlDecode(Request["tags"]));
                 SqlParameter[] parms = {
         new SqlParameter("@title",Server.UrlDecode( Request["title"])),

@@ -19,7 +19,7 @@ declare @cnts nvarchar(max)
 declare @id int
 set @id=$$
 select top 1 @cnts=contents from kb_draft where kid=@id order by id desc 
-update kb_cat set contents=@cnts,createdate=GETDATE() where id=@id;
+update kb_cat set contents=@cnts,createdate=GETDATE() where id=@id and exists (select * from kb_draft where kid=@id);
 delete from kb_draft where kid=@id
 ";
 

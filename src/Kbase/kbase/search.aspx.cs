@@ -30,7 +30,7 @@ namespace Kbase.kbase
             string key =Server.UrlDecode(Request.QueryString["key"]??"");
 
             if (key.Length > 50)
-                key = key.Substring(0, 49);
+                key = key.Substring(0, 50);
             hf_key.Value = key;
 
             string sql = " select  top 100 id, title, catid  from kb_news where ispass=1  and  contents like '%'+@key+'%'  ";

@@ -25,7 +25,7 @@ namespace Portal.Portal
             {
                 str += li.Value + ",";
             }
-            string o = "<script>parent.addValue('" + str + "');parent.layer.closeAll();</script>";
+            string o = "<script>parent.addValue('" + HttpUtility.JavaScriptStringEncode(str) + "');parent.layer.closeAll();</script>";
             Page.RegisterStartupScript("returnvalue", o);
         }
         protected void Search_Click(object sender, EventArgs e)

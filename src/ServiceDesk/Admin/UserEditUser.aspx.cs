@@ -85,7 +85,7 @@ namespace ServiceDesk.Admin
                        }
                        catch { }
 
-                       this.Page.RegisterStartupScript("initimg", "<script>ResetImg('"+ this.image_small.Text + "','" + this.image_small.Text + "');</script>");
+                       this.Page.RegisterStartupScript("initimg", "<script>ResetImg('"+ HttpUtility.JavaScriptStringEncode(this.image_small.Text) + "','" + HttpUtility.JavaScriptStringEncode(this.image_small.Text) + "');</script>");
 
                     }
 

@@ -20,7 +20,7 @@ namespace ServiceDesk.Api
                 System.Data.DataTable configxml = Helper.ReadConfigXml("~/app_data/allow_ext.xml");
 
                 string allow = Helper.ReadConfigValue(configxml,"allow_ext").ToString();
-                if (!allow.Contains(_fileExt))
+                if (!allow.Split(',').Contains(_fileExt))
                 {
                     Response.Write("{}");
                     return;
@@ -29,13 +29,14 @@ namespace ServiceDesk.Api
                 string  path =AppHelper.SaveFile(_file);
                 Response.ContentType = "application/json";
 
-                Response.Write("{\"ext\":\"" + _fileExt + "\",\"name\":\"" + _name + "\",\"path\":\"" + path + "\"} ");
+                Response.Write("{\"ext\":\"" + _fileExt + "\",\"name\":\"" + HttpUtility.JavaScriptStringEncode(_name) + "\",\"path\":\"" + path + "\"} ");
                 
             }
             
             
                 catch (Exception)
             {
+                Response.StatusCode = 500;
             }
 
         }

@@ -33,6 +33,7 @@ namespace admin.admin
         Dd.DdDept[] depts = null;
         public void Do()
         {
+            DBHelper.Instance.ExeNonquery("truncate table dd_dept ");
             ExeDept(1);
             ExeUser();
             WxUserIntoSys();
@@ -177,6 +178,10 @@ if (not exists( select * from dd_users where username=@username))
 begin
 insert into dd_users (username,displayname,department,email,tel,unionid,deptid,mobile,title)
 values (@username,@displayname,@department,@email,@tel,@unionid,@deptid,@mobile,@title)
+end
+else
+begin
+update dd_users set displayname=@displayname,department=@department,email=@email,tel=@tel,unionid=@unionid,deptid=@deptid,mobile=@mobile,title=@title where username=@username
 end
  
 ";

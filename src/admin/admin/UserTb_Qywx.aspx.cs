@@ -35,7 +35,8 @@ namespace admin.admin
             ExeDept();
             ExeUser();
             WxUserIntoSys();
-            if (Request.QueryString["del"] == "1")
+            // 未取到企业微信成员时不删除
+            if (Request.QueryString["del"] == "1" && array2.Count > 0)
             {
                 Delete1();
 
@@ -175,7 +176,7 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
                 command.Parameters.AddWithValue("@username", item.userid ?? "");
                 command.Parameters.AddWithValue("@displayname", item.name ?? "");
                 command.Parameters.AddWithValue("@title", item.position ?? "");
-                command.Parameters.AddWithValue("@deptid", Convert.ToString(item.department[0]) ?? "");
+                command.Parameters.AddWithValue("@deptid", Convert.ToString(item.department.FirstOrDefault()) ?? "");
                 command.Parameters.AddWithValue("@maindeptid", Convert.ToString(item.main_department) ?? "");
                 command.Parameters.AddWithValue("@mobile", item.mobile ?? "");
                 command.Parameters.AddWithValue("@email", item.email ?? "");

@@ -22,7 +22,7 @@ namespace edoc.edoc
                     hl_addright.Visible = true;
                     string url = "foldersecrityadd.aspx?treeid=" + treeid + "&roletype=" + Request.QueryString["roletype"];
                     hl_addright.NavigateUrl = "#";
-                    hl_addright.Attributes.Add("onclick", "Pop('" + url + "', 700,550,'添加权限'); return false;");
+                    hl_addright.Attributes.Add("onclick", "Pop('" + HttpUtility.JavaScriptStringEncode(url) + "', 700,550,'添加权限'); return false;");
                   
                 }
                 else

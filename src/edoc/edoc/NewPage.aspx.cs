@@ -205,7 +205,8 @@ namespace edoc.edoc
 
             DBHelper.Instance.ExeNonquery(strsql, new SqlParameter[] { new SqlParameter("@path", path) });
 
-            HttpContext.Current.Cache.Remove("foldercat");
+            HttpContext.Current.Cache.Remove("treecat");
+            Session["treecat"] = null;
 
 
             this.Page.RegisterClientScriptBlock("close", "<script>parent.GetTree(" + treeid + ");parent.layer.closeAll(); </script>");

@@ -29,7 +29,7 @@ namespace news.admin
 
                 string ext = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
 
-                if (!ext.Contains(extName))
+                if (Array.IndexOf(ext.Split(','), extName) < 0)
                 {
 
                     Helper.Result(this, "禁止上传" + extName +"类型的文件");
@@ -42,7 +42,7 @@ namespace news.admin
 
 
                 string result = "";
-                result = " <a href=\"" + filename + "\">" + realName + "</a>";
+                result = " <a href=\"" + filename + "\">" + HttpUtility.HtmlEncode(realName) + "</a>";
 
 
                 string result2 = "";
@@ -50,13 +50,13 @@ namespace news.admin
                 if (extName == ".mp4")
                 {
                     result = "  <p><video autoplay=autoplay controls=controls width=\"300\" height=\"150\"><source src=" + filename + " /></video></p>";
-                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + result + "'   )  ; parent.layer.closeAll();";
+                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
 
                 }
                 else
                 {
 
-                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + result + "'   )  ; parent.layer.closeAll();";
+                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
                 }
 
                 this.Page.RegisterStartupScript("uploads", "<script>" + result2 + "</script>");

@@ -24,7 +24,7 @@ namespace welrilix.welrilix
         {
             if (Request.QueryString["kid"] != null)
             {
-                kid = int.Parse(Request.QueryString["kid"]);
+                int.TryParse(Request.QueryString["kid"], out kid);
             }
 
 

@@ -9,6 +9,8 @@ using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using System.Text;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Xml;
 
 
 namespace helpdesk.m.ajax
@@ -27,7 +29,7 @@ namespace helpdesk.m.ajax
             if (ext==".svg")
             {
                 string r= processSvg(base64);
-                if (t== "abs")
+                if (t== "abs" && r != "")
                 {
                     Response.Write(HttpContext.Current.Server.MapPath(r));
                 } else
@@ -79,7 +81,7 @@ namespace helpdesk.m.ajax
             string fileName = Guid.NewGuid().ToString().Substring(0, 6) + ".jpg";
             string retPath = folderPath + fileName;
 
-            using (FileStream fs = new FileStream(base.Server.MapPath(retPath), FileMode.OpenOrCreate))
+            using (FileStream fs = new FileStream(base.Server.MapPath(retPath), FileMode.CreateNew))
             {
                 fs.Write(imgDataByteArray, 0, imgDataByteArray.Length);
                 fs.Flush();
@@ -103,10 +105,37 @@ namespace helpdesk.m.ajax
             }
             string svgdata = imgdata;
 
+            // 只保存不含脚本的 svg：根元素为 svg，无 script、foreignObject、on 事件属性和 javascript: 地址
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            try
+            {
+                doc.LoadXml(svgdata);
+            }
+            catch (XmlException)
+            {
+                return "";
+            }
+            if (doc.DocumentElement.LocalName != "svg")
+            {
+                return "";
+            }
+            foreach (XmlNode n in doc.SelectNodes("//* | //@*"))
+            {
+                string name = n.LocalName.ToLower();
+                if (name == "script" || name == "foreignobject" || n is XmlAttribute && name.StartsWith("on") || Regex.Replace(n.Value ?? "", @"\s", "").ToLower().Contains("javascript:"))
+                {
+                    return "";
+                }
+            }
+
             string fileName = Guid.NewGuid().ToString().Substring(0, 6) + ".svg";
             string retPath = folderPath + fileName;
 
-            File.WriteAllText(Server.MapPath(retPath), svgdata);
+            using (StreamWriter w = new StreamWriter(new FileStream(Server.MapPath(retPath), FileMode.CreateNew)))
+            {
+                w.Write(svgdata);
+            }
 
             return retPath;
 

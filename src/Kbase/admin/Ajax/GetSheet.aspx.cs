@@ -16,7 +16,7 @@ namespace Kbase.admin.Ajax
         protected void Page_Load(object sender, EventArgs e)
         {
             int id = Int32.Parse(Request["id"]);
-            string jsonStr = DBHelper.Instance.ExeScalar("select contents from kb_news where id=" + id).ToString();
+            string jsonStr = Convert.ToString(DBHelper.Instance.ExeScalar("select contents from kb_news where isdeleted=0 and id=" + id));
             Response.Write(jsonStr);
         }
     }
