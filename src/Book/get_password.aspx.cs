@@ -53,8 +53,6 @@ namespace Book
             Uri site = new Uri(Helper.GetWebconfig("siteurl"));
             string httptemp = site.Scheme + "://";
 
-            HttpContext context = System.Web.HttpContext.Current;
-
             dr.Read();
             if (dr.HasRows)
             {
