@@ -27,7 +27,7 @@ namespace Car.admin
 
 
         public string name = "";
-        ArrayList array2 = new ArrayList();
+        ArrayList syncedUsernames = new ArrayList();
 
         public void Do()
         {

@@ -97,9 +97,9 @@ namespace Dotnet.Admin {
 
         protected void reset_Click(object sender, EventArgs e) {
             if (uids != "") {
-                string[] uids2 = uids.Split(',');
+                string[] ids = uids.Split(',');
                 // 删除所有角色;
-                foreach (string uid in uids2) {
+                foreach (string uid in ids) {
                     if (uid != "") {
                         System.Data.SqlClient.SqlParameter[] delParameters = {
                             new System.Data.SqlClient.SqlParameter("@uid", uid)
@@ -110,7 +110,7 @@ namespace Dotnet.Admin {
 
                 foreach (System.Web.UI.WebControls.ListItem item in ctlRoles.RightItems) {
                     if (item.Text != "") {
-                        foreach (string uid in uids2) {
+                        foreach (string uid in ids) {
                             if (uid != "") {
                                 System.Data.SqlClient.SqlParameter[] parameters = {
                                     new System.Data.SqlClient.SqlParameter("@uid", uid),
@@ -155,25 +155,25 @@ namespace oa.admin {
         protected void tb_user_Click(object sender, EventArgs e) {
             Do();
         }
-        private ArrayList array2 = new ArrayList();
+        private ArrayList syncedUsernames = new ArrayList();
         public void Do() {
 
 
             // 获取 所有账号
             List<ADUserInfo> list = ADHelper.SearchAdUsers("");
           
-            SqlConnection conn2 = new SqlConnection(Helper.GetCon());
-            SqlCommand cmd2 = new SqlCommand();
-            cmd2.Connection = conn2;
+            SqlConnection conn = new SqlConnection(Helper.GetCon());
+            SqlCommand cmd = new SqlCommand();
+            cmd.Connection = conn;
           
-            cmd2.CommandTimeout = 900;
-            conn2.Open();
+            cmd.CommandTimeout = 900;
+            conn.Open();
 
             foreach (ADUserInfo item in list) {
 
-                array2.Add(item.Username);
+                syncedUsernames.Add(item.Username);
 
-                cmd2.CommandText =
+                cmd.CommandText =
  @"
 
                 if(not exists( select * from users_users where username=@username ))
@@ -188,25 +188,25 @@ namespace oa.admin {
                 end
   
                ";
-                cmd2.Parameters.AddWithValue("@username", item.Username);
-                cmd2.Parameters.AddWithValue("@city", item.City);
-                cmd2.Parameters.AddWithValue("@office", item.Office);
-                cmd2.Parameters.AddWithValue("@tel", item.Tel);
-                cmd2.Parameters.AddWithValue("@fax", item.Fax);
-                cmd2.Parameters.AddWithValue("@email", item.Email);
-                cmd2.Parameters.AddWithValue("@title", item.Title);
-                cmd2.Parameters.AddWithValue("@department", item.Department);
-                cmd2.Parameters.AddWithValue("@company", item.Company);
-                cmd2.Parameters.AddWithValue("@displayname", item.DisplayName);
-                cmd2.Parameters.AddWithValue("@mobile", item.Mobile);
+                cmd.Parameters.AddWithValue("@username", item.Username);
+                cmd.Parameters.AddWithValue("@city", item.City);
+                cmd.Parameters.AddWithValue("@office", item.Office);
+                cmd.Parameters.AddWithValue("@tel", item.Tel);
+                cmd.Parameters.AddWithValue("@fax", item.Fax);
+                cmd.Parameters.AddWithValue("@email", item.Email);
+                cmd.Parameters.AddWithValue("@title", item.Title);
+                cmd.Parameters.AddWithValue("@department", item.Department);
+                cmd.Parameters.AddWithValue("@company", item.Company);
+                cmd.Parameters.AddWithValue("@displayname", item.DisplayName);
+                cmd.Parameters.AddWithValue("@mobile", item.Mobile);
 
-                cmd2.ExecuteNonQuery();
-                cmd2.Parameters.Clear();
+                cmd.ExecuteNonQuery();
+                cmd.Parameters.Clear();
             }
-            conn2.Close();
+            conn.Close();
 
             if (Request.QueryString["del"] == "1") {
-                Delete1();
+                DeleteDepartedUsers();
             }
             ExeDept();
 
@@ -227,15 +227,15 @@ namespace oa.admin {
         /// <summary>
         /// 删除离职员工，在AD中去掉的
         /// </summary>
-        public void Delete1() {
+        public void DeleteDepartedUsers() {
             DataSet ds = DBHelper.Instance.ExeDataSet(" select username from users_users ");
             ArrayList ar = new ArrayList();
             foreach (DataRow dr in ds.Tables[0].Rows) {
                 ar.Add(dr["username"].ToString());
             }
            string[] users = (string[])(ar.ToArray(typeof(string)));
-           string[] users2 = (string[])(array2.ToArray(typeof(string)));
-           var list = users.Except(users2);
+           string[] synced = (string[])(syncedUsernames.ToArray(typeof(string)));
+           var list = users.Except(synced);
            foreach (string item in list) {
                 SqlParameter[] parameters = {
                     new SqlParameter("@username", item)

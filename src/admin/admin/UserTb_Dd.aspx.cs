@@ -28,7 +28,7 @@ namespace admin.admin
 
 
         public string name = "";
-        ArrayList array2 = new ArrayList();
+        ArrayList syncedUsernames = new ArrayList();
 
         Dd.DdDept[] depts = null;
         public void Do()
@@ -36,22 +36,22 @@ namespace admin.admin
             DBHelper.Instance.ExeNonquery("truncate table dd_dept ");
             ExeDept(1);
             ExeUser();
-            WxUserIntoSys();
+            DdUserIntoSys();
             if (Request.QueryString["del"] == "1")
             {
-                Delete1();
+                DeleteDepartedUsers();
 
             }
-            WxDeptIntoSys();
+            DdDeptIntoSys();
         }
 
-        public void WxDeptIntoSys()
+        public void DdDeptIntoSys()
         {
             string sql = " truncate table users_dept insert into users_dept (catname) select distinct department from users_users";
             DBHelper.Instance.ExeDataSet(sql);
         }
 
-        public void WxUserIntoSys()
+        public void DdUserIntoSys()
         {
             DataSet dsd = DBHelper.Instance.ExeDataSet(" select deptid, deptname, parentid from dd_dept ");
             string sql = @" select dd_users.deptid, dd_users.id,username,displayname,title,mobile,email,tel,deptname from dd_users
@@ -149,7 +149,7 @@ inner join dd_dept on  dd_users.deptid=dd_dept.deptid  ";
             con.Open();
             foreach (Dd.DdUserdetail item in list)
             {
-                this.array2.Add(item.userid);
+                this.syncedUsernames.Add(item.userid);
                 //如果有多个部门，则只取第一个；将info写入 dd_users
                 string deptId = "0";
                 try
@@ -228,7 +228,7 @@ end
 
 
 
-        public void Delete1()
+        public void DeleteDepartedUsers()
         {
 
             DataSet dst = DBHelper.Instance.ExeDataSet(" select username from users_users ");
@@ -242,19 +242,19 @@ end
                 list.Add(dr["username"].ToString());
             }
 
-            string[] array1 = (string[])list.ToArray(typeof(string));
+            string[] usernames = (string[])list.ToArray(typeof(string));
 
-            string[] array2 = (string[])this.array2.ToArray(typeof(string));
-            var array3 = array1.Except(array2);
+            string[] synced = (string[])this.syncedUsernames.ToArray(typeof(string));
+            var departed = usernames.Except(synced);
 
             SqlConnection con = new SqlConnection(Helper.GetCon());
             SqlCommand command = new SqlCommand();
             command.Connection = con;
             con.Open();
-            foreach (var dptid in array3)
+            foreach (var username in departed)
             {
                 command.CommandText = " delete from users_users where username=@username ";
-                command.Parameters.AddWithValue("@username", dptid);
+                command.Parameters.AddWithValue("@username", username);
                 command.ExecuteNonQuery();
                 command.Parameters.Clear();
             }

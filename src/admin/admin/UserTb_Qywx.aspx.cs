@@ -28,7 +28,7 @@ namespace admin.admin
 
 
         public string name = "";
-        ArrayList array2 = new ArrayList();
+        ArrayList syncedUsernames = new ArrayList();
 
         public void Do()
         {
@@ -36,9 +36,9 @@ namespace admin.admin
             ExeUser();
             WxUserIntoSys();
             // 未取到企业微信成员时不删除
-            if (Request.QueryString["del"] == "1" && array2.Count > 0)
+            if (Request.QueryString["del"] == "1" && syncedUsernames.Count > 0)
             {
-                Delete1();
+                DeleteDepartedUsers();
 
             }
             WxDeptIntoSys();
@@ -167,7 +167,7 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
             foreach (QywxUserdetail item in list)
             {
                 sql = "";
-                this.array2.Add(item.userid);
+                this.syncedUsernames.Add(item.userid);
                 //如果有多个部门，则只取第一个；将info写入 qywx_user
                 sql = " if(not exists (select  * from qywx_users where username=@username) )  begin insert into qywx_users (username,displayname,title,deptid,mobile,email,tel) values (@username,@displayname,@title,@deptid,@mobile,@email,@tel) end ;";
                 sql += " else " +
@@ -230,7 +230,7 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
 
 
 
-        public void Delete1()
+        public void DeleteDepartedUsers()
         {
 
             DataSet dst = DBHelper.Instance.ExeDataSet(" select username from users_users ");
@@ -244,19 +244,19 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
                 list.Add(dr["username"].ToString());
             }
 
-            string[] array1 = (string[])list.ToArray(typeof(string));
+            string[] usernames = (string[])list.ToArray(typeof(string));
 
-            string[] array2 = (string[])this.array2.ToArray(typeof(string));
-            var array3 = array1.Except(array2);
+            string[] synced = (string[])this.syncedUsernames.ToArray(typeof(string));
+            var departed = usernames.Except(synced);
 
             SqlConnection con = new SqlConnection(Helper.GetCon());
             SqlCommand command = new SqlCommand();
             command.Connection = con;
             con.Open();
-            foreach (var dptid in array3)
+            foreach (var username in departed)
             {
                 command.CommandText = " delete from users_users where username=@username ";
-                command.Parameters.AddWithValue("@username", dptid);
+                command.Parameters.AddWithValue("@username", username);
                 command.ExecuteNonQuery();
                 command.Parameters.Clear();
             }
