@@ -227,12 +227,12 @@ public class PageTreeHelper1
 
     #region JSon
 
-    public string GetTreeJsonByTable(DataTable tabel, string idCol, string txtCol, string rela, object pId)
+    public string GetTreeJsonByTable(DataTable table, string idCol, string txtCol, string rela, object pId)
     {
         string result = string.Empty;
         treeResult.Append(treesb.ToString());
         treesb.Clear();
-        if (tabel.Rows.Count > 0)
+        if (table.Rows.Count > 0)
         {
             treesb.Append("[");
             string expression = string.Empty;
@@ -244,17 +244,17 @@ public class PageTreeHelper1
             {
                 expression = string.Format("{0}='{1}'", rela, pId);
             }
-            DataRow[] listRow = tabel.Select(expression);
+            DataRow[] listRow = table.Select(expression);
             if (listRow.Length > 0)
             {
                 foreach (DataRow dr in listRow)
                 {
                     treesb.Append("{\"href\":\"#catid=" + dr[idCol] + "\",\"link\":\"false\",\"text\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr[txtCol].ToString()) + "\",\"tags\":\"" + dr[idCol] + "\"");
 
-                    if (tabel.Select(string.Format("{0}='{1}'", rela, dr[idCol])).Length > 0)
+                    if (table.Select(string.Format("{0}='{1}'", rela, dr[idCol])).Length > 0)
                     {
                         treesb.Append(",\"nodes\":");
-                        GetTreeJsonByTable(tabel, idCol, txtCol, rela, dr[idCol]);
+                        GetTreeJsonByTable(table, idCol, txtCol, rela, dr[idCol]);
                         treeResult.Append(treesb.ToString());
                         treesb.Clear();
                     }

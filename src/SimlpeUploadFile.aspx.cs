@@ -35,8 +35,8 @@ public class SimlpeUploadFile : System.Web.UI.Page
         string strFileName = System.IO.Path.GetFileName(f.PostedFile.FileName);
         string ext = System.IO.Path.GetExtension(f.FileName).ToLower();
 
-         string strTemp = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
-        if (!IsListedExt(strTemp, ext))
+         string allowExt = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
+        if (!IsListedExt(allowExt, ext))
         {
             Helper.Result(this, "禁止上传" + ext + "类型的文件");
             return;
@@ -46,9 +46,9 @@ public class SimlpeUploadFile : System.Web.UI.Page
         string savepath = AppHelper.SaveFile(f);
 
         
-        string forieval = "{success:1, message:\"上传成功\", url:\"" + savepath + "\"}";
+        string json = "{success:1, message:\"上传成功\", url:\"" + savepath + "\"}";
 
-        Response.Write(forieval);
+        Response.Write(json);
 
 
 

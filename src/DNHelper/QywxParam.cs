@@ -121,7 +121,7 @@ namespace DNHelper
         /// <summary>
         /// 网页授权的 code 换取成员 UserId
         /// </summary>
-        public static qywxBasicInfo GeUserInfo(string code)
+        public static qywxBasicInfo GetUserInfo(string code)
         {
             return Call("user/getuserinfo?access_token=" + GetAccessToken(true) + "&code=" + HttpUtility.UrlEncode(code), null).ToObject<qywxBasicInfo>();
         }

@@ -62,13 +62,13 @@ namespace Book.dingtalk
                         HttpContext.Current.Response.Cookies["userinfo"].Expires = System.DateTime.Now.AddDays(30);
                         HttpContext.Current.Response.Cookies["userinfo"].Path = appPath;
 
-                        System.Web.Security.FormsAuthenticationTicket ticket1 =
+                        System.Web.Security.FormsAuthenticationTicket ticket =
                             new System.Web.Security.FormsAuthenticationTicket(1,
                                 dr["uid"].ToString(),
                                 System.DateTime.Now,
                                 System.DateTime.Now.AddDays(7),
                                 true, roles);
-                        string cookiestr = System.Web.Security.FormsAuthentication.Encrypt(ticket1);
+                        string cookiestr = System.Web.Security.FormsAuthentication.Encrypt(ticket);
                         HttpCookie ck =new  HttpCookie(System.Web.Security.FormsAuthentication.FormsCookieName, cookiestr);
                         ck.Path = appPath;
                         ck.Expires=  System.DateTime.Now.AddDays(30);

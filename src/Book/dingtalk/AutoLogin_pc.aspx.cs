@@ -38,7 +38,7 @@ namespace Book.dingtalk
             
             long timestamp = GetTimeStamp();
             string appSecret = DdParam.Login_DingTalk_appSecret;
-            sign = hash_hmac2(timestamp.ToString(), appSecret);
+            sign = hash_hmac(timestamp.ToString(), appSecret);
 
             string url = Dd.DdParam.Login_DingTalk_UserInfo;
            
@@ -122,13 +122,13 @@ namespace Book.dingtalk
                     HttpContext.Current.Response.Cookies["userinfo"].Expires = System.DateTime.Now.AddDays(30);
                     HttpContext.Current.Response.Cookies["userinfo"].Path = appPath;
 
-                    System.Web.Security.FormsAuthenticationTicket ticket1 =
+                    System.Web.Security.FormsAuthenticationTicket ticket =
                         new System.Web.Security.FormsAuthenticationTicket(1,
                             dr["uid"].ToString(),
                             System.DateTime.Now,
                             System.DateTime.Now.AddDays(7),
                             true, roles);
-                    string cookiestr = System.Web.Security.FormsAuthentication.Encrypt(ticket1);
+                    string cookiestr = System.Web.Security.FormsAuthentication.Encrypt(ticket);
                     HttpCookie ck = new HttpCookie(System.Web.Security.FormsAuthentication.FormsCookieName, cookiestr);
                     ck.Path = appPath;
                     ck.Expires = System.DateTime.Now.AddDays(30);
@@ -158,7 +158,7 @@ namespace Book.dingtalk
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private String hash_hmac2(String message, String secret)
+        private String hash_hmac(String message, String secret)
         {
 
             secret = secret == null ? "" : secret;

@@ -28,12 +28,12 @@ namespace Car.admin
 
         protected void btn_save_Click(object sender, EventArgs e)
         {
-            DataTable dt1 = Helper.ReadConfigXml("~/app_data/qywx_config.xml");
+            DataTable dt = Helper.ReadConfigXml("~/app_data/qywx_config.xml");
 
 
-            string[] key1 = { "Event_Token", "Event_AESKey"};
-            string[] Value1 = { txt_token.Text.Trim(), txt_aes.Text.Trim() };
-            Helper.UpdateConfigValue("~/app_data/qywx_config.xml", dt1, key1, Value1);
+            string[] keys = { "Event_Token", "Event_AESKey"};
+            string[] values = { txt_token.Text.Trim(), txt_aes.Text.Trim() };
+            Helper.UpdateConfigValue("~/app_data/qywx_config.xml", dt, keys, values);
 
             // 删除access_token
             QywxParam.DeleteToken();

@@ -29,10 +29,10 @@ namespace Dotnet.Admin
         {
 
 
-            int xq1 = Convert.ToInt32(float.Parse(Request.Form["x1"]));
-            int xq2 = Convert.ToInt32(float.Parse(Request.Form["x2"]));
-            int yq1 = Convert.ToInt32(float.Parse(Request.Form["y1"]));
-            int yq2 = Convert.ToInt32(float.Parse(Request.Form["y2"]));
+            int x1 = Convert.ToInt32(float.Parse(Request.Form["x1"]));
+            int x2 = Convert.ToInt32(float.Parse(Request.Form["x2"]));
+            int y1 = Convert.ToInt32(float.Parse(Request.Form["y1"]));
+            int y2 = Convert.ToInt32(float.Parse(Request.Form["y2"]));
 
             if (Session["orginFile"] == null)
             {
@@ -49,23 +49,23 @@ namespace Dotnet.Admin
 
 
 
-            string resteanmeId = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string fileId = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-            string yuanFileName = AppHelper.GetAppPath() + "temp/T" +resteanmeId + ".jpg";
-            string saveFileName = fullpath + "S" + resteanmeId + ".jpg";
+            string yuanFileName = AppHelper.GetAppPath() + "temp/T" +fileId + ".jpg";
+            string saveFileName = fullpath + "S" + fileId + ".jpg";
 
 
 
             Bitmap orginFile = new Bitmap(Server.MapPath(Session["orginFile"].ToString()));
 
 
-            Bitmap newOrginFile = new Bitmap(xq2 - xq1, yq2 - yq1);
+            Bitmap newOrginFile = new Bitmap(x2 - x1, y2 - y1);
 
-            for (int i = 0; i < xq2 - xq1; i++)
+            for (int i = 0; i < x2 - x1; i++)
             {
-                for (int j = 0; j < yq2 - yq1; j++)
+                for (int j = 0; j < y2 - y1; j++)
                 {
-                    newOrginFile.SetPixel(i, j, orginFile.GetPixel(xq1 + i, yq1 + j));
+                    newOrginFile.SetPixel(i, j, orginFile.GetPixel(x1 + i, y1 + j));
                 }
             
             }

@@ -75,8 +75,8 @@ namespace Helpdesk.Admin
 
             SqlConnection con = new SqlConnection(Helper.GetCon());
             string dbname = con.Database;
-            string sql2 = " use " + dbname + "; backup database " + dbname + " to disk='" + Server.MapPath(backName) + "'";
-            DBHelper.Instance.ExeNonquery(sql2);
+            string sql = " use " + dbname + "; backup database " + dbname + " to disk='" + Server.MapPath(backName) + "'";
+            DBHelper.Instance.ExeNonquery(sql);
             Helper.Result(this, "操作成功,请保存数据库,请到服务器dbback文件夹下查看bak文件");
 
         }

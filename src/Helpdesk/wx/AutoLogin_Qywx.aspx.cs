@@ -63,11 +63,11 @@ namespace helpdesk.wx
                 if (dt.Rows.Count <= 0)
                 {
                     //如果用户被导入到选中状态，导致错误,修复账户
-                    HttpCookie cookie1 = new HttpCookie("qywxusername");
-                    cookie1.Value = Server.UrlEncode(ProtectUsername(username));
-                    cookie1.Expires = System.DateTime.Now.AddDays(-7);
-                    cookie1.Path = approtpath;
-                    Response.Cookies.Add(cookie1);
+                    HttpCookie cookie = new HttpCookie("qywxusername");
+                    cookie.Value = Server.UrlEncode(ProtectUsername(username));
+                    cookie.Expires = System.DateTime.Now.AddDays(-7);
+                    cookie.Path = approtpath;
+                    Response.Cookies.Add(cookie);
                     Response.Write("账户错误，请重新登录来修复账户");
                     return;
                 }
@@ -117,7 +117,7 @@ namespace helpdesk.wx
                 }
 
 
-                qywxBasicInfo model = QywxParam.GeUserInfo(code);
+                qywxBasicInfo model = QywxParam.GetUserInfo(code);
                 username = model.UserId;
 
                 HttpCookie cookie = new HttpCookie("qywxusername");

@@ -60,14 +60,14 @@ namespace Kbase.admin
         /// 生成分类树
         /// </summary>
 
-         public string GetTreeJsonByTable(DataTable tabel, string idCol, string txtCol, string rela, object pId)
+         public string GetTreeJsonByTable(DataTable table, string idCol, string txtCol, string rela, object pId)
         {
             string returnTreeValue = string.Empty;
 
             treeResult.Append(treesb.ToString());
             treesb.Clear();
 
-            if (tabel.Rows.Count > 0)
+            if (table.Rows.Count > 0)
             {
                 treesb.Append("[");
                 string filter = string.Empty;
@@ -81,7 +81,7 @@ namespace Kbase.admin
                     filter = string.Format("{0}='{1}'", rela, pId);
                 }
 
-                DataRow[] rows = tabel.Select(filter);
+                DataRow[] rows = table.Select(filter);
 
                 if (rows.Length > 0)
                 {
@@ -105,10 +105,10 @@ namespace Kbase.admin
 
                         treesb.Append(str);
 
-                        if (tabel.Select(string.Format("{0}='{1}'", rela, dr[idCol])).Length > 0)
+                        if (table.Select(string.Format("{0}='{1}'", rela, dr[idCol])).Length > 0)
                         {
                             treesb.Append(",\"nodes\":");
-                            GetTreeJsonByTable(tabel, idCol, txtCol, rela, dr[idCol]);
+                            GetTreeJsonByTable(table, idCol, txtCol, rela, dr[idCol]);
                             treeResult.Append(treesb.ToString());
                             treesb.Clear();
                         }

@@ -18,9 +18,9 @@ namespace Kbase.admin
 
             string imgname= DNHelper.AppHelper.SavePicture(file, 1500, 900);
             
-            string tempRoot = "{\"success\":1, \"message\":\"上传成功\", \"url\":\"" + imgname + "\"}";
+            string json = "{\"success\":1, \"message\":\"上传成功\", \"url\":\"" + imgname + "\"}";
             Response.ContentType = "";
-            Response.Write(tempRoot);
+            Response.Write(json);
 
         }
 

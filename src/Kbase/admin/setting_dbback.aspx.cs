@@ -23,10 +23,10 @@ namespace Kbase.admin
             }
             string file = "../dbback/" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bak";
 
-            System.Data.SqlClient.SqlConnection _conn = new System.Data.SqlClient.SqlConnection(Helper.GetCon());
-            string datapath = "[" + _conn.Database.Replace("]", "]]") + "]";
-            string selectsql = " use "+ datapath+ "; backup database " + datapath + " to disk='"+Server.MapPath(file).Replace("'", "''")+"'";
-            DNHelper.DBHelper.Instance.ExeNonquery(selectsql);
+            System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(Helper.GetCon());
+            string dbname = "[" + conn.Database.Replace("]", "]]") + "]";
+            string sql = " use "+ dbname+ "; backup database " + dbname + " to disk='"+Server.MapPath(file).Replace("'", "''")+"'";
+            DNHelper.DBHelper.Instance.ExeNonquery(sql);
 
             Helper.Result(this, "操作成功");
 

@@ -118,7 +118,7 @@ namespace ServiceDesk.Admin
         protected void add_Click(object sender, EventArgs e)
         {
 
-            int a = UsersHelper.AddUser(username.Text,
+            int newUid = UsersHelper.AddUser(username.Text,
                                   password.Text,                                  
                                   displayname.Text,
                                   office.Text,
@@ -136,7 +136,7 @@ namespace ServiceDesk.Admin
                                   );
 
             
-            if (a > 0)
+            if (newUid > 0)
             {
                 string js = "<script language=javascript>parent.location.href=parent.location.href; ;parent.layer.closeAll();</script>";
                 this.Page.RegisterClientScriptBlock("close", js);

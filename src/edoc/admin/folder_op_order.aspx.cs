@@ -70,9 +70,9 @@ namespace edoc.admin
             string strsql = " select id,catname pagename, pid parentid,orderid from kb_cat where pid in (select pid from kb_cat where id=" + treeid + ") order by orderid asc";
 
 
-            DataSet ds1 = DBHelper.Instance.ExeDataSet(strsql);
+            DataSet ds = DBHelper.Instance.ExeDataSet(strsql);
 
-            ListView1.DataSource = ds1;
+            ListView1.DataSource = ds;
             ListView1.DataBind();
         }
 

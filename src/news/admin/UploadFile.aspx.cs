@@ -45,21 +45,21 @@ namespace news.admin
                 result = " <a href=\"" + filename + "\">" + HttpUtility.HtmlEncode(realName) + "</a>";
 
 
-                string result2 = "";
+                string script = "";
 
                 if (extName == ".mp4")
                 {
                     result = "  <p><video autoplay=autoplay controls=controls width=\"300\" height=\"150\"><source src=" + filename + " /></video></p>";
-                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
+                    script = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
 
                 }
                 else
                 {
 
-                    result2 = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
+                    script = "parent.tinyMCE.execCommand('mceReplaceContent',false,'" + HttpUtility.JavaScriptStringEncode(result) + "'   )  ; parent.layer.closeAll();";
                 }
 
-                this.Page.RegisterStartupScript("uploads", "<script>" + result2 + "</script>");
+                this.Page.RegisterStartupScript("uploads", "<script>" + script + "</script>");
 
             }
         }

@@ -12,7 +12,7 @@ namespace helpdesk.m.ajax
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            string guid1;
+            string imgurl;
             string data;
 
 
@@ -21,8 +21,8 @@ namespace helpdesk.m.ajax
             if (base64.Contains(","))
             {
                 data = base64.Split(',')[1];
-                guid1 = processImg(data);
-                Response.Write(guid1);
+                imgurl = processImg(data);
+                Response.Write(imgurl);
             }
             else Response.Write("");
 
@@ -48,8 +48,8 @@ namespace helpdesk.m.ajax
             string tempstr = imgdata;
             byte[] data = Convert.FromBase64String(tempstr);
 
-            string guid1 = Guid.NewGuid() + ".jpg";//图片名称
-            string imgurl = strurl + guid1;
+            string fileName = Guid.NewGuid() + ".jpg";//图片名称
+            string imgurl = strurl + fileName;
             using (System.IO.FileStream file = new System.IO.FileStream(Server.MapPath(imgurl), System.IO.FileMode.OpenOrCreate))
             {
                 file.Write(data, 0, data.Length);

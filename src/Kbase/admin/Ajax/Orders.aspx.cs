@@ -18,9 +18,9 @@ namespace Kbase.admin.ajax
             else
             {
                 string kid = Request["id"];
-                string title = Server.UrlDecode(Request["text"]);
+                string orderid = Server.UrlDecode(Request["text"]);
                 SqlParameter[] ps = new SqlParameter[] {
-                    new SqlParameter("@orderid", title ?? ""),
+                    new SqlParameter("@orderid", orderid ?? ""),
                     new SqlParameter("@id", kid ?? "")
                 };
                 DNHelper.DBHelper.Instance.ExeNonquery("update kb_news set orderid=@orderid where id=@id", ps);
