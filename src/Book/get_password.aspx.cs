@@ -28,11 +28,11 @@ namespace Book
 
             if (SendCode(email))
             {
-                Helper.Result((System.Web.UI.Page)this, "系统已经把账户发送到您的邮件里，由于网络延时，可能需要几分钟");
+                Helper.Result(this, "系统已经把账户发送到您的邮件里，由于网络延时，可能需要几分钟");
             }
             else
             {
-                Helper.Result((System.Web.UI.Page)this, "该邮件对应的账户不存在或者系统发生错误");
+                Helper.Result(this, "该邮件对应的账户不存在或者系统发生错误");
             }
         }
 

@@ -51,9 +51,9 @@ namespace Book
                     txt_intro.Text = dr["intro"].ToString();
                     fax.Text = dr["fax"].ToString();
                     mobile.Text = dr["mobile"].ToString();
-                    cb_issec.Checked =dr["issec"].ToString()=="1"?true:false;
-                    cb_ismgr.Checked =dr["ismgr"].ToString()=="1"?true:false;
-                    cb_isstaff.Checked =dr["isstaff"].ToString()=="1"?true:false;
+                    cb_issec.Checked =dr["issec"].ToString()=="1";
+                    cb_ismgr.Checked =dr["ismgr"].ToString()=="1";
+                    cb_isstaff.Checked =dr["isstaff"].ToString()=="1";
             
                 }
             }
@@ -62,13 +62,9 @@ namespace Book
         {
 
             address.Text = address.Text.Replace("=", "").Replace("<", "").Replace("%", "");
-            string isstaff = "1";
-            string ismgr = "0";
-            string issec = "0";
-
-            isstaff = cb_isstaff.Checked ? "1" : "0";
-            ismgr = cb_ismgr.Checked ? "1" : "0";
-            issec = cb_issec.Checked ? "1" : "0";
+            string isstaff = cb_isstaff.Checked ? "1" : "0";
+            string ismgr = cb_ismgr.Checked ? "1" : "0";
+            string issec = cb_issec.Checked ? "1" : "0";
             DBHelper.Instance.ExeNonquery("update users_users set isstaff=@isstaff,ismgr=@ismgr,issec=@issec where uid=@uid", new SqlParameter[] { new SqlParameter("@isstaff", isstaff), new SqlParameter("@ismgr", ismgr), new SqlParameter("@issec", issec), new SqlParameter("@uid", uid) });
 
             if (Helper.IsUseAd)
@@ -78,7 +74,7 @@ namespace Book
                 
                 DBHelper.Instance.ExeNonquery("update users_users set address='" + address.Text.Replace("'", "''") + "' where uid=" + uid.ToString());
                 
-                Helper.Result((Page)this, "本地更新成功,但是在集成域AD模式下，windows server会在下次登录时，再次覆盖本次更新，请联系管理员在服务器上更新。");
+                Helper.Result(this, "本地更新成功,但是在集成域AD模式下，windows server会在下次登录时，再次覆盖本次更新，请联系管理员在服务器上更新。");
             }
             else
             {
@@ -86,7 +82,7 @@ namespace Book
                 
                   DBHelper.Instance.ExeNonquery("update users_users set address='"+address.Text.Replace("'", "''")+"' where uid="+uid.ToString());
                 
-                Helper.Result((Page)this, "更新成功");
+                Helper.Result(this, "更新成功");
             }
 
         }

@@ -30,7 +30,6 @@ namespace Admin
             string sql = "";
             foreach (var item in depts)
             {
-                sql = "";
                 sql = "insert into dd_dept(deptid,deptname,parentid,orderid) values ("
                     + item.dept_id.ToString()
                     + ",'" + item.name?.Replace("'", "''") + "'," + item.parent_id.ToString()

@@ -36,7 +36,6 @@ namespace Admin
             
             foreach (var item in depts)
             {
-                sql = "";
                 sql = "insert into qywx_dept(deptid,deptname,parentid,orderid) values ("
                     + item.id.ToString()
                     + ",'" + item.name?.Replace("'", "''") + "'," + item.parentid.ToString()

@@ -23,7 +23,7 @@ namespace Appform.Admin
             }
             if (!this.Page.IsPostBack)
             {
-                cb_issendmail.Checked = (Helper.GetWebconfig("issendmail").ToString() == "1");
+                cb_issendmail.Checked = (Helper.GetWebconfig("issendmail") == "1");
                 Read();
             } 
         }

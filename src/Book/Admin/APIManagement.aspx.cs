@@ -43,7 +43,7 @@ namespace Book.Admin
                 
             }
             conn.Close();
-            Helper.Result((Page)this, "操作成功");
+            Helper.Result(this, "操作成功");
         }
 
         private static string EscapeSql(object value)

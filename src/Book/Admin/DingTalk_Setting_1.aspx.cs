@@ -44,7 +44,7 @@ namespace Book.Admin
 
             Dd.DdParam.DeleteToken();
 
-            Helper.Result((Page)this, "操作成功");
+            Helper.Result(this, "操作成功");
         }
     }
 }

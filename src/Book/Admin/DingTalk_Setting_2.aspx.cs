@@ -49,7 +49,7 @@ namespace Book.Admin
             System.Data.DataTable dt = Helper.ReadConfigXml(xml);
             Helper.UpdateConfigValue(xml, dt, new string[] { "Login_DingTalk_URL" }, new string[] { this.txt_Login_Book_Login_URL.Text.Trim() });
             Dd.DdParam.DeleteToken();
-            Helper.Result((Page)this, "操作成功");
+            Helper.Result(this, "操作成功");
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Book.Admin
 
             if (!Page.IsPostBack)
             {
-                this.cb_wx_notice.Checked = Helper.GetWebconfig("is_dd_notice").ToString() == "1" ? true : false;
+                this.cb_wx_notice.Checked = Helper.GetWebconfig("is_dd_notice") == "1";
             }
         }
 
@@ -26,16 +26,14 @@ namespace Book.Admin
 
             Dd.DdParam.DeleteToken();
          
-            Helper.Result((Page)this, "操作成功");
+            Helper.Result(this, "操作成功");
         }
 
         protected void btn_test_Click(object sender, EventArgs e)
         {
-            string dingmessage = "";
-
-            dingmessage = DdHelper.SendNotice(txt_toUser.Text, "示例Helpdesk测试", "您好，如果您能收到此消息，说明钉钉配置正确，发送 " + System.DateTime.Now.ToString("mm:ss"), "Helpdesk", "http://www.helpdesk-demo.example");           
+            DdHelper.SendNotice(txt_toUser.Text, "示例Helpdesk测试", "您好，如果您能收到此消息，说明钉钉配置正确，发送 " + System.DateTime.Now.ToString("mm:ss"), "Helpdesk", "http://www.helpdesk-demo.example");           
            
-            Helper.Result((Page)this, "请到钉钉里查看通知");
+            Helper.Result(this, "请到钉钉里查看通知");
         }
 
         

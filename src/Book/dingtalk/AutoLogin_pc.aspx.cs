@@ -31,14 +31,13 @@ namespace Book.dingtalk
            
 
            
-            string sign = "";
           
             string code = Request.QueryString["code"];
             string appkey = DdParam.Login_DingTalk_appID;
             
             long timestamp = GetTimeStamp();
             string appSecret = DdParam.Login_DingTalk_appSecret;
-            sign = hash_hmac(timestamp.ToString(), appSecret);
+            string sign = hash_hmac(timestamp.ToString(), appSecret);
 
             string url = Dd.DdParam.Login_DingTalk_UserInfo;
            
@@ -51,8 +50,7 @@ namespace Book.dingtalk
             string result = DdHttpUtility.SendPostHttpRequestOld(url, "application/json", send);
             JavaScriptSerializer objSerializer = new JavaScriptSerializer();
             objSerializer.MaxJsonLength = 900000000;
-            DdLoginResult resultObj = new DdLoginResult();
-            resultObj = objSerializer.Deserialize(result, typeof(DdLoginResult)) as DdLoginResult;
+            DdLoginResult resultObj = objSerializer.Deserialize(result, typeof(DdLoginResult)) as DdLoginResult;
 
             if (resultObj.errcode == 0)
             {

@@ -120,7 +120,6 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
             string sql = "";
             foreach (QywxDept item in depts)
             {
-                sql = "";
 
                 sql = "insert into qywx_dept(deptid,deptname,parentid,orderid) values (" + item.id.ToString() + ",@deptname," + item.parentid.ToString() + "," + item.order.ToString() + "); ";
                 command.CommandText = sql;

@@ -40,8 +40,7 @@ namespace Dotnet.Controls
             }
             set
             {
-                System.Web.UI.WebControls.Unit w;
-                w = new System.Web.UI.WebControls.Unit(value, UnitType.Pixel);
+                System.Web.UI.WebControls.Unit w = new System.Web.UI.WebControls.Unit(value, UnitType.Pixel);
                 this.content.Width = w;
             }
         }
@@ -57,8 +56,7 @@ namespace Dotnet.Controls
             }
             set
             {
-                System.Web.UI.WebControls.Unit h;
-                h = new System.Web.UI.WebControls.Unit(value, System.Web.UI.WebControls.UnitType.Pixel);
+                System.Web.UI.WebControls.Unit h = new System.Web.UI.WebControls.Unit(value, System.Web.UI.WebControls.UnitType.Pixel);
                 this.content.Height = h;
             }
         }

@@ -20,7 +20,7 @@ namespace Gallery.Gallery
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            bool ischunked = Request["chunk"] == null ? false : true;
+            bool ischunked = Request["chunk"] != null;
             //大文件上传
             if (ischunked)
             {

@@ -23,7 +23,7 @@ namespace Helpdesk.Admin
             }
             if (!this.Page.IsPostBack)
             {
-                cb_issendmail.Checked = (Helper.GetWebconfig("issendmail").ToString() == "1");
+                cb_issendmail.Checked = (Helper.GetWebconfig("issendmail") == "1");
                 Read();
             } 
         }

@@ -16,7 +16,7 @@ namespace helpdesk.Admin
 
             if (!Page.IsPostBack)
             {
-                cb_wx_notice.Checked = Helper.GetWebconfig("is_qywx_notice").ToString() == "1";
+                cb_wx_notice.Checked = Helper.GetWebconfig("is_qywx_notice") == "1";
             }
         }
         protected void btn_save_Click(object sender, EventArgs e)
@@ -37,8 +37,8 @@ namespace helpdesk.Admin
 
         {
 
-            string at = QywxParam.GetAppAccessToken();
-            string err = WxHelper.SendNotice(txt_toUser.Text, "您好，如果您能收到此消息，说明企业微信配置正确，详见 <a href=http://www.kb-vendor.example>kb-vendor.example</a>");
+            QywxParam.GetAppAccessToken();
+            WxHelper.SendNotice(txt_toUser.Text, "您好，如果您能收到此消息，说明企业微信配置正确，详见 <a href=http://www.kb-vendor.example>kb-vendor.example</a>");
 
             Helper.Result(this,"请查看企业微信里通知");
 

@@ -33,9 +33,8 @@ namespace helpdesk.wx
             {
                 File.AppendAllText(Server.MapPath("err.txt"), msg_sign + "-" + timestamp + "-" + nonce + "-" + echostr, Encoding.Unicode);
             }
-            int ret = 0;
             String sEchoStr = "";
-            ret = wxcpt.VerifyURL(msg_sign, timestamp, nonce, echostr, ref sEchoStr);
+            int ret = wxcpt.VerifyURL(msg_sign, timestamp, nonce, echostr, ref sEchoStr);
             if (ret != 0)
             {
                 File.AppendAllText(Server.MapPath("err.txt"), ret.ToString(), Encoding.Unicode);

@@ -27,7 +27,6 @@ namespace Kbase.kadmin
 
         public static string SaveImg(string base64)
         {
-            StringBuilder sbRetVal = new StringBuilder();
 
             string folderPath = AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
             string path = HttpContext.Current.Server.MapPath(folderPath);
@@ -36,9 +35,7 @@ namespace Kbase.kadmin
             {
                 Directory.CreateDirectory(path);
             }
-
-            string imgBase64Data = base64;
-            byte[] imgDataByteArray = Convert.FromBase64String(imgBase64Data);
+            byte[] imgDataByteArray = Convert.FromBase64String(base64);
             string fileName = Guid.NewGuid().ToString()+".jpg";
             string retPath = folderPath + fileName;
 

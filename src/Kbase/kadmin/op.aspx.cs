@@ -110,7 +110,7 @@ namespace Kbase.kadmin
                     {
                         _o = _o + 0.5;
                     }
-                    object obj = DBHelper.Instance.ExeScalar("  update kb_cat set  orderid=" + _o.ToString() + " where id=" + fromid);
+                    DBHelper.Instance.ExeScalar("  update kb_cat set  orderid=" + _o.ToString() + " where id=" + fromid);
 
                 }
 
@@ -119,12 +119,10 @@ namespace Kbase.kadmin
 
         public void MoveInner(string treeid, string pid)
         {
-            string newpid = pid;
-
             string oldpath = DBHelper.Instance.ExeScalar("select path from kb_cat where id=" + treeid)?.ToString() ?? "";
             string newpath = DBHelper.Instance.ExeScalar("select path from kb_cat where id=" + pid).ToString();
-            string sql = "  update kb_cat set  pid=" + newpid + "  where id=" + treeid;
-            object obj = DBHelper.Instance.ExeScalar(sql);
+            string sql = "  update kb_cat set  pid=" + pid + "  where id=" + treeid;
+            DBHelper.Instance.ExeScalar(sql);
 
             string path = newpath + treeid + ".";
             string sqlupdateChild = "  update kb_cat set   path=replace(path,'" + oldpath + "','" + path + "')";

@@ -13,13 +13,13 @@ namespace Portal.Portal
         {
             if (!Page.IsPostBack)
             {
-                BhMover1.LeftItems.Clear(); ;
+                BhMover1.LeftItems.Clear();
                 SearchAD(string.Empty, Request.QueryString["type"]);
             }
         }
         protected void Add_Click(object sender, EventArgs e)
         {
-            BhMover1.LeftItems.Clear(); ;
+            BhMover1.LeftItems.Clear();
             string str = "";
             foreach (ListItem li in BhMover1.RightItems)
             {
@@ -30,7 +30,7 @@ namespace Portal.Portal
         }
         protected void Search_Click(object sender, EventArgs e)
         {
-            BhMover1.LeftItems.Clear(); ;
+            BhMover1.LeftItems.Clear();
             SearchAD(this.txtAD.Text, Request.QueryString["type"]);
         }
         private void SearchAD(string searchkey, string type)
@@ -38,7 +38,7 @@ namespace Portal.Portal
 
             if (Request.QueryString["type"] == "group")
             {
-                DataSet ds = new DataSet();
+                DataSet ds;
                 if (searchkey == "")
                 {
                     ds = DBHelper.Instance.ExeDataSet(" select rolename as name from users_roles order by rolename asc ");
@@ -49,13 +49,13 @@ namespace Portal.Portal
                 }
 
                 this.BhMover1.LeftListDataSource = ds;
-                this.BhMover1.LeftListDataValueField = "name";;
-                this.BhMover1.LeftListDataTextField = "name"; ;
+                this.BhMover1.LeftListDataValueField = "name";
+                this.BhMover1.LeftListDataTextField = "name";
                 this.BhMover1.DataBind();
             }
             if (Request.QueryString["type"] == "user")
             {
-                DataSet ds = new DataSet();
+                DataSet ds;
                 if (searchkey == "")
                 {
                     ds = DBHelper.Instance.ExeDataSet(" select username as name from users_users order by username asc ");
@@ -66,8 +66,8 @@ namespace Portal.Portal
                 }
 
                 this.BhMover1.LeftListDataSource = ds;
-                this.BhMover1.LeftListDataValueField = "name"; ;
-                this.BhMover1.LeftListDataTextField = "name"; ;
+                this.BhMover1.LeftListDataValueField = "name";
+                this.BhMover1.LeftListDataTextField = "name";
                 this.BhMover1.DataBind();
             }
 

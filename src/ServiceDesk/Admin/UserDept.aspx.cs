@@ -45,7 +45,7 @@ namespace ServiceDesk.Admin
 
 
 
-            string sql = " insert into users_dept (catname,orderid) values(@catname,@orderid); "; ;
+            string sql = " insert into users_dept (catname,orderid) values(@catname,@orderid); ";
 
             DBHelper.Instance.ExeNonquery(sql, parameters);
             txt_catname.Text = "";

@@ -116,7 +116,6 @@ inner join dd_dept on  dd_users.deptid=dd_dept.deptid  ";
             string sql = "";
             foreach (Dd.DdDept d in depts)
             {
-                sql = "";
 
                 sql = "insert into dd_dept(deptid,deptname,parentid,orderid) values (" + d.dept_id.ToString() + ",@deptname," + d.parent_id.ToString() + ",0); ";
                 command.CommandText = sql;

@@ -125,7 +125,6 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
             string sql = "";
             foreach (QywxDept item in depts)
             {
-                sql = "";
 
                 sql = "insert into qywx_dept(deptid,deptname,parentid,orderid) values (" + item.id.ToString() + ",@deptname," + item.parentid.ToString() + "," + item.order.ToString() + "); ";
                 command.CommandText = sql;
@@ -166,7 +165,6 @@ inner join qywx_dept on qywx_users.deptid=qywx_dept.deptid
             con.Open();
             foreach (QywxUserdetail item in list)
             {
-                sql = "";
                 this.syncedUsernames.Add(item.userid);
                 //如果有多个部门，则只取第一个；将info写入 qywx_user
                 sql = " if(not exists (select  * from qywx_users where username=@username) )  begin insert into qywx_users (username,displayname,title,deptid,mobile,email,tel) values (@username,@displayname,@title,@deptid,@mobile,@email,@tel) end ;";

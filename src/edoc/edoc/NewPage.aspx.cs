@@ -193,7 +193,7 @@ namespace edoc.edoc
 
 
             string strsql = " update kb_cat set  pid=@pid  where id=" + treeid;
-            object result = DBHelper.Instance.ExeScalar(strsql, new SqlParameter[] { new SqlParameter("@pid", parentid) });
+            DBHelper.Instance.ExeScalar(strsql, new SqlParameter[] { new SqlParameter("@pid", parentid) });
             //path字段更改 被移动的记录下的子目录及文件都要更改
             string path = currentpath + treeid + ".";
 

@@ -13,7 +13,7 @@ namespace edoc.edoc
             if (!UserHelper.IsInRole("administrators"))
             {
                 this.Response.Redirect("../deny.aspx");
-            };
+            }
         }
 
 

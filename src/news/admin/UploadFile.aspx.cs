@@ -41,11 +41,10 @@ namespace news.admin
                 string filename = AppHelper.SaveFile(f);
 
 
-                string result = "";
-                result = " <a href=\"" + filename + "\">" + HttpUtility.HtmlEncode(realName) + "</a>";
+                string result = " <a href=\"" + filename + "\">" + HttpUtility.HtmlEncode(realName) + "</a>";
 
 
-                string script = "";
+                string script;
 
                 if (extName == ".mp4")
                 {

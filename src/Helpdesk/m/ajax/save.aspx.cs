@@ -36,7 +36,6 @@ namespace helpdesk.m.ajax
 
         public string processImg(string imgdata)
         {
-            StringBuilder strb = new StringBuilder();
             string strurl = DNHelper.AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
             string dir = System.Web.HttpContext.Current.Server.MapPath(strurl);
 
@@ -44,9 +43,7 @@ namespace helpdesk.m.ajax
             {
                 System.IO.Directory.CreateDirectory(dir);
             }
-
-            string tempstr = imgdata;
-            byte[] data = Convert.FromBase64String(tempstr);
+            byte[] data = Convert.FromBase64String(imgdata);
 
             string fileName = Guid.NewGuid() + ".jpg";//图片名称
             string imgurl = strurl + fileName;

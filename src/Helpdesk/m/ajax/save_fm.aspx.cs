@@ -66,7 +66,6 @@ namespace helpdesk.m.ajax
 
         public string  processImg(string imgdata)
         {
-            StringBuilder sbRetVal = new StringBuilder();
 
             string folderPath = AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
             string path = HttpContext.Current.Server.MapPath(folderPath);
@@ -75,9 +74,7 @@ namespace helpdesk.m.ajax
             {
                 Directory.CreateDirectory(path);
             }
-
-            string imgBase64Data = imgdata;
-            byte[] imgDataByteArray = Convert.FromBase64String(imgBase64Data);
+            byte[] imgDataByteArray = Convert.FromBase64String(imgdata);
             string fileName = Guid.NewGuid().ToString().Substring(0, 6) + ".jpg";
             string retPath = folderPath + fileName;
 
@@ -92,10 +89,6 @@ namespace helpdesk.m.ajax
 
         public string processSvg(string imgdata){
 
-
-
-            StringBuilder sbRetVal = new StringBuilder();
-
             string folderPath = AppHelper.GetAppPath() + "uploads/" + DateTime.Now.ToString("yyyy-MM") + "/";
             string path = HttpContext.Current.Server.MapPath(folderPath);
 
@@ -103,14 +96,13 @@ namespace helpdesk.m.ajax
             {
                 Directory.CreateDirectory(path);
             }
-            string svgdata = imgdata;
 
             // 只保存不含脚本的 svg：根元素为 svg，无 script、foreignObject、on 事件属性和 javascript: 地址
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             try
             {
-                doc.LoadXml(svgdata);
+                doc.LoadXml(imgdata);
             }
             catch (XmlException)
             {
@@ -134,7 +126,7 @@ namespace helpdesk.m.ajax
 
             using (StreamWriter w = new StreamWriter(new FileStream(Server.MapPath(retPath), FileMode.CreateNew)))
             {
-                w.Write(svgdata);
+                w.Write(imgdata);
             }
 
             return retPath;
