@@ -101,16 +101,16 @@ namespace Kbase.kadmin
                 {
                     // 当前orderid值，上下部分加0.5
 
-                    double _o = double.Parse(DBHelper.Instance.ExeScalar("  select orderid from kb_cat where id=" + toid).ToString());
+                    double orderid = double.Parse(DBHelper.Instance.ExeScalar("  select orderid from kb_cat where id=" + toid).ToString());
                     if (moveType == "prev")
                     {
-                        _o = _o - 0.5;
+                        orderid = orderid - 0.5;
                     }
                     else
                     {
-                        _o = _o + 0.5;
+                        orderid = orderid + 0.5;
                     }
-                    DBHelper.Instance.ExeScalar("  update kb_cat set  orderid=" + _o.ToString() + " where id=" + fromid);
+                    DBHelper.Instance.ExeScalar("  update kb_cat set  orderid=" + orderid.ToString() + " where id=" + fromid);
 
                 }
 

@@ -24,21 +24,21 @@ namespace edoc.admin
 
                 string[] uidsarr = uids.Split(',');
                 int id = 0;
-                string ss = "";
+                string sql = "";
                 foreach (string kid in uidsarr)
                 {
                     int catid;
                     if (kid != "" && int.TryParse(kid, out catid))
                     {
 
-                        ss = ss + " update kb_cat set orderid=" + id + " where id=" + catid + " ;  ";
+                        sql = sql + " update kb_cat set orderid=" + id + " where id=" + catid + " ;  ";
                         id = id + 1;
 
                     }
                 }
                 HttpContext.Current.Cache.Remove("treecat");
                 Session["treecat"] = null;
-                DBHelper.Instance.ExeNonquery(ss);
+                DBHelper.Instance.ExeNonquery(sql);
                 Response.End();
             }
             else

@@ -35,19 +35,19 @@ namespace Kbase.admin.ajax
             string uids = Request["uids"];
             string[] uidsarr = uids.Split(',');
             int id = 0;
-            string ss = "";
+            string sql = "";
             foreach (string _id in uidsarr)
             {
                 int kid;
                 if (_id != "" && int.TryParse(_id, out kid))
                 {
 
-                    ss = ss + " update kb_cat set orderid=" + id + " where id=" + kid + " ;  ";
+                    sql = sql + " update kb_cat set orderid=" + id + " where id=" + kid + " ;  ";
                     id = id + 1;
 
                 }
             }
-            DNHelper.DBHelper.Instance.ExeNonquery(ss);
+            DNHelper.DBHelper.Instance.ExeNonquery(sql);
 
         }
     }
