@@ -475,9 +475,9 @@ select @path=path from kb_cat where id=" + id + @";
             pageurl = foldername;
         string sql = "sp_movepage";
 
-        System.Data.SqlClient.SqlParameter myParameter2 = new System.Data.SqlClient.SqlParameter("@CataPath",
+        System.Data.SqlClient.SqlParameter cataPath = new System.Data.SqlClient.SqlParameter("@CataPath",
             System.Data.SqlDbType.NVarChar, 200);
-        myParameter2.Direction = System.Data.ParameterDirection.Output;
+        cataPath.Direction = System.Data.ParameterDirection.Output;
         System.Data.SqlClient.SqlParameter[] parameters = {
                                             new System.Data.SqlClient.SqlParameter("@ParentID", parentId) ,
                                            new System.Data.SqlClient.SqlParameter("@id", id),
@@ -486,11 +486,11 @@ select @path=path from kb_cat where id=" + id + @";
         new System.Data.SqlClient.SqlParameter("@types", types),
         new System.Data.SqlClient.SqlParameter("@foldername", foldername),
         new System.Data.SqlClient.SqlParameter("@pageurl", pageurl),
-        myParameter2
+        cataPath
 
                                         };
         DBHelper.Instance.ExeNonquery(sql,parameters, System.Data.CommandType.StoredProcedure);
          System.Web.HttpContext.Current.Cache.Remove("folercat");
-        return myParameter2.Value;
+        return cataPath.Value;
     }
 }
