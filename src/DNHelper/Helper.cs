@@ -99,6 +99,14 @@ namespace DNHelper
             return "";
         }
 
+        /// <summary>
+        /// 扩展名须是 app_data/allow_ext.xml 列表中的一项
+        /// </summary>
+        public static bool IsAllowedExt(string ext)
+        {
+            return Array.IndexOf(ReadConfigValue(ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString().Split(','), ext) >= 0;
+        }
+
         public static void UpdateConfigValue(string path, DataTable dt, string[] keys, string[] values)
         {
             for (int i = 0; i < keys.Length; i++)

@@ -96,7 +96,7 @@ namespace Gallery.Gallery
                             string tempFolderPath = GetChunkFolder(folderPath, fileguid);
                             //后续扩展名
                             string fileExt = Path.GetExtension(Request["fileName"]).ToLower();
-                            if (!IsAllowedExt(fileExt))
+                            if (!Helper.IsAllowedExt(fileExt))
                             {
                                 throw new HttpException(400, "Invalid extension");
                             }
@@ -136,14 +136,6 @@ namespace Gallery.Gallery
             else SaveFile(Request.Files[0]);
         }
 
-        /// <summary>
-        /// 扩展名须在 app_data/allow_ext.xml 的列表中
-        /// </summary>
-        private static bool IsAllowedExt(string ext)
-        {
-            return Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString().Split(',').Contains(ext);
-        }
-
         private static string GetChunkFolder(string baseFolder, string guid)
         {
             string basePath = Path.GetFullPath(baseFolder);
@@ -172,7 +164,7 @@ namespace Gallery.Gallery
             if (!Directory.Exists(Server.MapPath(subPath))) Directory.CreateDirectory(Server.MapPath(subPath));
             //文件扩展名
             string fileExt = Path.GetExtension(f.FileName).ToLower();
-            if (!IsAllowedExt(fileExt))
+            if (!Helper.IsAllowedExt(fileExt))
             {
                 HttpContext.Current.Response.Write("0");
                 return;

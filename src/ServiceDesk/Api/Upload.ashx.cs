@@ -17,10 +17,7 @@ namespace ServiceDesk.Api
                 HttpPostedFile _file = Request.Files[0];
                 string _fileExt = System.IO.Path.GetExtension(_file.FileName).ToLower().Trim();
                 string _name = System.IO.Path.GetFileName(_file.FileName);
-                System.Data.DataTable configxml = Helper.ReadConfigXml("~/app_data/allow_ext.xml");
-
-                string allow = Helper.ReadConfigValue(configxml,"allow_ext").ToString();
-                if (!allow.Split(',').Contains(_fileExt))
+                if (!Helper.IsAllowedExt(_fileExt))
                 {
                     Response.Write("{}");
                     return;

@@ -27,9 +27,7 @@ namespace news.admin
                 string extName = System.IO.Path.GetExtension(f.FileName).ToLower();
 
 
-                string ext = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
-
-                if (Array.IndexOf(ext.Split(','), extName) < 0)
+                if (!Helper.IsAllowedExt(extName))
                 {
 
                     Helper.Result(this, "禁止上传" + extName +"类型的文件");
